@@ -1,0 +1,86 @@
+using System;
+using System.Drawing;
+
+namespace dorlato {
+	/// <summary>
+	/// Progress bar that paints only the newly added part of its fill each time, keeping the
+	/// painted width between calls.
+	/// </summary>
+	public class GfxProgressBar : GfxControl {
+		protected Color colProgressBar;
+		protected Color colProgressBack;
+		protected Color colBorder;
+
+		private int gnMinValue = 0;
+		private int gnMaxValue = 100;//default Maximum
+		private int gnValue = 0;
+
+		private int gnProgressBarWidth = 0;
+
+		public GfxProgressBar(Color colProgressBar, Color colProgressBack, Color colBorder, int posX, int posY, int width, int height) 
+		{
+			this.colProgressBar = colProgressBar;
+			this.colProgressBack = colProgressBack;
+			this.colBorder = colBorder;
+
+			rectBounds = new Rectangle(posX, posY, width, height);
+		}
+
+		public int Minimum {
+			get { return gnMinValue; }
+			set { gnMinValue = value; }
+		}
+
+		public int Maximum {
+			get { return gnMaxValue; }
+			set { gnMaxValue = value; }
+		}
+
+		public int Value {
+			get { return gnValue; }
+			set { gnValue = value; Refresh(); }
+		}
+
+		public override void Paint(Graphics gfx) {
+			if (!gyVisible) return;
+
+			Brush brush;
+			Pen pencil;
+
+			// At Minimum the border and background are redrawn and the stored fill width is reset,
+			// so the next paint starts filling from zero.
+			if (Value == Minimum) {//just a border
+
+				gnProgressBarWidth = 0;
+
+				//border
+				pencil = new Pen(colBorder);
+				gfx.DrawRectangle(pencil, rectBounds);
+				
+				//background
+				brush = new SolidBrush(colProgressBack);
+				gfx.FillRectangle(brush, rectBounds.Left + 1, rectBounds.Top + 1, rectBounds.Width - 2, rectBounds.Height - 2);
+				brush.Dispose();
+
+				gfx.Dispose();
+
+				return;
+			}
+
+			// Maps the value range onto the pixel width. For example, Min 0, Max 200, Value 50 on
+			// a 120-wide bar gives 30.
+			int nNewWidth = (int)Math.Round(((Value - Minimum) * Width)/((double)(Maximum - Minimum)), 0);
+			int nUpdateWidth = nNewWidth - gnProgressBarWidth;
+
+			// Only growth is painted. A value that falls but stays above Minimum leaves the
+			// earlier fill in place.
+			if (nUpdateWidth > 0) {
+				brush = new SolidBrush(colProgressBar);
+				gfx.FillRectangle(brush, new Rectangle(Left + 1 + gnProgressBarWidth, Top + 1, nUpdateWidth, Height - 1));
+				brush.Dispose();
+
+				gnProgressBarWidth += nUpdateWidth;
+			}
+		}
+	}
+}
