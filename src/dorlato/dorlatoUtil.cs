@@ -12,6 +12,9 @@ using System.Security.Cryptography;
 using Microsoft.Win32;
 using Microsoft.WindowsCE.Forms;
 
+// Strings cross to the device functions as UTF-16, the way the device passes them.
+[module: DefaultCharSet(CharSet.Unicode)]
+
 namespace dorlato {
 	public class dorlatoUtil {
 
@@ -38,6 +41,14 @@ namespace dorlato {
 		private const int EM_GETLINECOUNT = 0x00BA;
 		private const int DT_CALCRECT = 0x00000400;
 		private const int DT_WORDBREAK = 0x00000010;
+		/// <summary>
+		/// What ExecuteDoc returns: Opened when the document was opened.
+		/// </summary>
+		public enum FileStatus {
+			NotOpened = 0,
+			Opened = 1
+		}
+
 		public enum Platform {
 			PocketPC,
 			WindowsCE,
@@ -1606,5 +1617,16 @@ namespace dorlato {
 
 		[DllImport("coredll.dll")]
 		private static extern IntPtr LocalFree(IntPtr p);
+	}
+
+	/// <summary>
+	/// Handles and ids of a process that CreateProcess started, filled in by the call.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public class ProcessInfo {
+		public IntPtr hProcess;
+		public IntPtr hThread;
+		public int dwProcessID;
+		public int dwThreadID;
 	}
 }

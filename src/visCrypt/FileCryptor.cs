@@ -565,7 +565,7 @@ namespace visCrypt
 			}
 
 
-			if (!IsCryptable(sPath + sFile,gsExclude))
+			if (!IsCryptable(sFullname,gsExclude))
 			{
 				dorlatoUtil.MsgBoxErr(dorlatoLocalization.Get("FileCryptor", "NoEmptyFileEncrypt"));
 				return "";

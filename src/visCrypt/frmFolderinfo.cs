@@ -283,7 +283,7 @@ namespace visCrypt
             string sFilename = "";
 
             // Parent directory including its trailing backslash, e.g. "\A\B" gives "\A\".
-            gsDirectory = di.FullName.Substring(0, di.FullName.LastIndexOf("\\") + 1);
+            gsDirectory = di.FullName.Substring(0, di.FullName.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
             lblFilenameValue.Text = "\\" + di.Name;
             sFilename = frmMain.GetDirHeader(this, gsDirectory, lblPathValue.Width, lblPath.Font);
             lblPathValue.Text = sFilename;

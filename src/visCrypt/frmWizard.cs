@@ -7,7 +7,7 @@ using System.Drawing.Imaging;
 
 using Microsoft.Win32;
 using dorlato;
-using dorlato.vkBase;
+using static dorlato.vkBase;
 using Microsoft.WindowsCE.Forms;
 
 namespace visCrypt
