@@ -21,7 +21,8 @@ namespace dorlato
 		{
 			switch (xRoot)
 			{
-				case RootKeys.ClassesRoot: return Microsoft.Win32.Registry.ClassesRoot;
+				// the user's classes, which Mono keeps under HOME with the rest of the user's registry
+				case RootKeys.ClassesRoot: return Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Classes");
 				case RootKeys.CurrentUser: return Microsoft.Win32.Registry.CurrentUser;
 				case RootKeys.LocalMachine: return Microsoft.Win32.Registry.LocalMachine;
 				default: return Microsoft.Win32.Registry.Users;

@@ -829,6 +829,9 @@ namespace visCrypt
         this.glChanged = true;
         this.txtColor.BackColor = c;
       }
+      // The focus returns to the active control when the dialog closes: make that the next box,
+      // so that the colour box does not open the dialog again.
+      this.ActiveControl = this.chkFontBold;
       this.txtColor.Enabled = true;
     }
 
