@@ -315,6 +315,8 @@ namespace visCrypt
 				System.Threading.Thread.Sleep(25);
 				Application.DoEvents();
 			}
+			// Mono leaves this window disabled when the wizard's dialog ends after opening the login
+			Enabled = true;
 			return LoggedIn();
 		}
 		#endregion
