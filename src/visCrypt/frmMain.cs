@@ -11,7 +11,7 @@ namespace visCrypt
 	/// Main window and program entry: checks the licence, leads through the login and lists the
 	/// current folder, whose files and folders it encrypts and decrypts.
 	/// </summary>
-	public class frmMain : System.Windows.Forms.Form
+	public class frmMain : System.Windows.Forms.Form, IMessageFilter
 	{
 		public static string gsVCExtensionExt = ".VCY";
 
@@ -20,6 +20,10 @@ namespace visCrypt
 		private const int IMG_FOLDER = 0;
 		private const int IMG_DOCUMENT = 1;
 		private const int IMG_DOCUMENT_CRYPT = 2;
+		private const int MAX_FAVORITES = 10;
+		private const int MAX_LASTVIEWEDDIRS = 5;
+		private const int WM_KEYDOWN = 0x0100;
+		private const int WM_LBUTTONDOWN = 0x0201;
 
 		public bool glCancelEncryption;
 
@@ -33,6 +37,20 @@ namespace visCrypt
 		private System.Windows.Forms.MenuItem miSettings;
 		private System.Windows.Forms.MenuItem miChangeLogin;
 		private System.Windows.Forms.MenuItem miSeparator;
+		private System.Windows.Forms.MenuItem miView;
+		private System.Windows.Forms.MenuItem miShowEncrypted;
+		private System.Windows.Forms.MenuItem miShowDecrypted;
+		private System.Windows.Forms.MenuItem miShowSystem;
+		private System.Windows.Forms.MenuItem miShowFolders;
+		private System.Windows.Forms.MenuItem miShowFavorites;
+		private System.Windows.Forms.MenuItem miDateColumn;
+		private System.Windows.Forms.MenuItem miSizeColumn;
+		private System.Windows.Forms.MenuItem miFavorites;
+		private System.Windows.Forms.MenuItem miAddFavorite;
+		private System.Windows.Forms.MenuItem miRemoveFavorite;
+		private System.Windows.Forms.MenuItem miLastFolders;
+		private System.Windows.Forms.MenuItem miSeparator2;
+		private System.Windows.Forms.MenuItem miSeparator3;
 		private System.Windows.Forms.MenuItem miExit;
 		private System.Windows.Forms.MainMenu mnuCancelAction;
 		private System.Windows.Forms.MenuItem miCancelAction;
@@ -43,10 +61,13 @@ namespace visCrypt
 		private System.Windows.Forms.ColumnHeader chDate;
 		private System.Windows.Forms.ColumnHeader chSize;
 		private System.Windows.Forms.ImageList ilIcons;
+		private System.Windows.Forms.Timer tmrShutdown;
 
 		private frmLogin frmLogin;
 		private FileCryptor xCrypt;
 		private string gsCurrentDir;
+		private ListSorter xSorter = new ListSorter();
+		private System.Collections.Hashtable htIconCache = new System.Collections.Hashtable();
 
 		public frmMain()
 		{
@@ -58,6 +79,7 @@ namespace visCrypt
 			ilIcons.Images.Add(dorlatoUtil.LoadImageRes("folder.png"));
 			ilIcons.Images.Add(dorlatoUtil.LoadImageRes("document.png"));
 			ilIcons.Images.Add(dorlatoUtil.LoadImageRes("document_crypt.png"));
+			lvFiles.ListViewItemSorter = xSorter;
 		}
 
 		#region Vom Windows Form-Designer generierter Code
@@ -73,6 +95,20 @@ namespace visCrypt
 			this.miSettings = new System.Windows.Forms.MenuItem();
 			this.miChangeLogin = new System.Windows.Forms.MenuItem();
 			this.miSeparator = new System.Windows.Forms.MenuItem();
+			this.miView = new System.Windows.Forms.MenuItem();
+			this.miShowEncrypted = new System.Windows.Forms.MenuItem();
+			this.miShowDecrypted = new System.Windows.Forms.MenuItem();
+			this.miShowSystem = new System.Windows.Forms.MenuItem();
+			this.miShowFolders = new System.Windows.Forms.MenuItem();
+			this.miShowFavorites = new System.Windows.Forms.MenuItem();
+			this.miDateColumn = new System.Windows.Forms.MenuItem();
+			this.miSizeColumn = new System.Windows.Forms.MenuItem();
+			this.miFavorites = new System.Windows.Forms.MenuItem();
+			this.miAddFavorite = new System.Windows.Forms.MenuItem();
+			this.miRemoveFavorite = new System.Windows.Forms.MenuItem();
+			this.miLastFolders = new System.Windows.Forms.MenuItem();
+			this.miSeparator2 = new System.Windows.Forms.MenuItem();
+			this.miSeparator3 = new System.Windows.Forms.MenuItem();
 			this.miExit = new System.Windows.Forms.MenuItem();
 			this.mnuCancelAction = new System.Windows.Forms.MainMenu();
 			this.miCancelAction = new System.Windows.Forms.MenuItem();
@@ -83,6 +119,7 @@ namespace visCrypt
 			this.chDate = new System.Windows.Forms.ColumnHeader();
 			this.chSize = new System.Windows.Forms.ColumnHeader();
 			this.ilIcons = new System.Windows.Forms.ImageList();
+			this.tmrShutdown = new System.Windows.Forms.Timer();
 			this.pnlTop.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -102,9 +139,14 @@ namespace visCrypt
 			this.miMenu.MenuItems.Add(this.miDecrypt);
 			this.miMenu.MenuItems.Add(this.miFileinfo);
 			this.miMenu.MenuItems.Add(this.miFolderinfo);
+			this.miMenu.MenuItems.Add(this.miSeparator);
+			this.miMenu.MenuItems.Add(this.miView);
+			this.miMenu.MenuItems.Add(this.miFavorites);
+			this.miMenu.MenuItems.Add(this.miLastFolders);
+			this.miMenu.MenuItems.Add(this.miSeparator2);
 			this.miMenu.MenuItems.Add(this.miSettings);
 			this.miMenu.MenuItems.Add(this.miChangeLogin);
-			this.miMenu.MenuItems.Add(this.miSeparator);
+			this.miMenu.MenuItems.Add(this.miSeparator3);
 			this.miMenu.MenuItems.Add(this.miExit);
 			this.miMenu.Text = "Menü";
 			// 
@@ -141,6 +183,80 @@ namespace visCrypt
 			// miSeparator
 			// 
 			this.miSeparator.Text = "-";
+			// 
+			// miView
+			// 
+			this.miView.MenuItems.Add(this.miShowEncrypted);
+			this.miView.MenuItems.Add(this.miShowDecrypted);
+			this.miView.MenuItems.Add(this.miShowSystem);
+			this.miView.MenuItems.Add(this.miShowFolders);
+			this.miView.MenuItems.Add(this.miShowFavorites);
+			this.miView.MenuItems.Add(this.miDateColumn);
+			this.miView.MenuItems.Add(this.miSizeColumn);
+			this.miView.Text = "Ansicht";
+			// 
+			// miShowEncrypted
+			// 
+			this.miShowEncrypted.Text = "Verschlüsselte Dateien";
+			this.miShowEncrypted.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miShowDecrypted
+			// 
+			this.miShowDecrypted.Text = "Entschlüsselte Dateien";
+			this.miShowDecrypted.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miShowSystem
+			// 
+			this.miShowSystem.Text = "Systemdateien";
+			this.miShowSystem.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miShowFolders
+			// 
+			this.miShowFolders.Text = "Ordner";
+			this.miShowFolders.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miShowFavorites
+			// 
+			this.miShowFavorites.Text = "Favoriten";
+			this.miShowFavorites.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miDateColumn
+			// 
+			this.miDateColumn.Text = "Datumsspalte";
+			this.miDateColumn.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miSizeColumn
+			// 
+			this.miSizeColumn.Text = "Größespalte";
+			this.miSizeColumn.Click += new System.EventHandler(this.miViewOption_Click);
+			// 
+			// miFavorites
+			// 
+			this.miFavorites.MenuItems.Add(this.miAddFavorite);
+			this.miFavorites.MenuItems.Add(this.miRemoveFavorite);
+			this.miFavorites.Text = "Favoriten";
+			// 
+			// miAddFavorite
+			// 
+			this.miAddFavorite.Text = "Ordner hinzufügen";
+			this.miAddFavorite.Click += new System.EventHandler(this.miAddFavorite_Click);
+			// 
+			// miRemoveFavorite
+			// 
+			this.miRemoveFavorite.Text = "Ordner entfernen";
+			this.miRemoveFavorite.Click += new System.EventHandler(this.miRemoveFavorite_Click);
+			// 
+			// miLastFolders
+			// 
+			this.miLastFolders.Text = "Letzte Ordner";
+			// 
+			// miSeparator2
+			// 
+			this.miSeparator2.Text = "-";
+			// 
+			// miSeparator3
+			// 
+			this.miSeparator3.Text = "-";
 			// 
 			// miExit
 			// 
@@ -186,6 +302,8 @@ namespace visCrypt
 			this.lvFiles.SmallImageList = this.ilIcons;
 			this.lvFiles.View = System.Windows.Forms.View.Details;
 			this.lvFiles.ItemActivate += new System.EventHandler(this.lvFiles_ItemActivate);
+			this.lvFiles.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.lvFiles_ColumnClick);
+			this.lvFiles.ColumnWidthChanged += new System.Windows.Forms.ColumnWidthChangedEventHandler(this.lvFiles_ColumnWidthChanged);
 			this.lvFiles.SelectedIndexChanged += new System.EventHandler(this.lvFiles_SelectedIndexChanged);
 			// 
 			// chName
@@ -207,6 +325,11 @@ namespace visCrypt
 			// ilIcons
 			// 
 			this.ilIcons.ImageSize = new System.Drawing.Size(16, 16);
+			// 
+			// tmrShutdown
+			// 
+			this.tmrShutdown.Interval = 10000;
+			this.tmrShutdown.Tick += new System.EventHandler(this.tmrShutdown_Tick);
 			// 
 			// frmMain
 			// 
@@ -263,11 +386,15 @@ namespace visCrypt
 			bool yLoggedIn = frmLogin.SettingsFileFound() ? ShowLogin() : DefineLogin();
 			if (!yLoggedIn || frmLogin.CryptFile != "" || frmLogin.CryptDir != "") return false;
 
+			ApplyListSettings();
 			OpenFolder(Config.LastWorkingFolder);
 			foreach (ListViewItem item in lvFiles.Items)
 			{
 				if (item.Text == Config.LastWorkingFile) item.Selected = true;
 			}
+			Config.LastProgramActivation = DateTime.Now;
+			Application.AddMessageFilter(this);
+			tmrShutdown.Enabled = true;
 			return true;
 		}
 
@@ -432,49 +559,140 @@ namespace visCrypt
 			DirectoryInfo di = new DirectoryInfo(sDir);
 			if (!di.Exists) di = new DirectoryInfo(dorlatoUtil.MyDocumentsDirectory);
 			gsCurrentDir = di.FullName;
+			AddLastViewedDir(gsCurrentDir);
 			FillList();
 		}
 
 		/// <summary>
-		/// A row that goes up, then the folders, then the files of the current folder.
+		/// Takes the list settings: columns and their widths, font, and the view menu's marks.
+		/// </summary>
+		private void ApplyListSettings()
+		{
+			lvFiles.BeginUpdate();
+			lvFiles.Columns.Clear();
+			lvFiles.Columns.Add(chName);
+			if (Config.DateColumnVisible) lvFiles.Columns.Add(chDate);
+			if (Config.SizeColumnVisible) lvFiles.Columns.Add(chSize);
+			chName.Width = Config.ListColNameWidth;
+			chDate.Width = Config.ListColDateWidth;
+			chSize.Width = Config.ListColSizeWidth;
+			lvFiles.Font = new Font("Tahoma", Config.ListFontSize, Config.ListFontBold ? FontStyle.Bold : FontStyle.Regular);
+			lvFiles.ForeColor = Color.FromArgb(Config.ListFontColor);
+			lvFiles.EndUpdate();
+
+			miShowEncrypted.Checked = Config.ShowEncryptedFiles;
+			miShowDecrypted.Checked = Config.ShowDecryptedFiles;
+			miShowSystem.Checked = Config.ShowSystemFiles;
+			miShowFolders.Checked = Config.ShowFolderStructure;
+			miShowFavorites.Checked = Config.ShowFavorites;
+			miDateColumn.Checked = Config.DateColumnVisible;
+			miSizeColumn.Checked = Config.SizeColumnVisible;
+			miFavorites.Visible = Config.ShowFavorites;
+			FillFolderMenu(miFavorites, 2, GetFavorites());
+		}
+
+		/// <summary>
+		/// A row that goes up, then the folders and the files of the current folder that the view
+		/// settings and the list filters let through, at most MaxListItemCount rows, sorted.
 		/// </summary>
 		private void FillList()
 		{
+			bool yDateColumn = Config.DateColumnVisible;
+			bool ySizeColumn = Config.SizeColumnVisible;
+			bool yShowSystem = Config.ShowSystemFiles;
+			bool yShowEncrypted = Config.ShowEncryptedFiles;
+			bool yShowDecrypted = Config.ShowDecryptedFiles;
+			bool yInclude = Config.FilterListViewIncludeEnabled;
+			bool yExclude = Config.FilterListViewExcludeEnabled;
+			string sInclude = Config.FilterListViewIncludeText;
+			string sExclude = Config.FilterListViewExcludeText;
+			int nMaxCount = Config.MaxListItemCount;
+			FileAttributes xSystem = FileAttributes.Hidden | FileAttributes.System;
+
 			DirectoryInfo di = new DirectoryInfo(gsCurrentDir);
 			lblDir.Text = GetDirHeader(this, gsCurrentDir, lblDir.Width, lblDir.Font);
 			lvFiles.BeginUpdate();
 			lvFiles.Items.Clear();
+			ArrayList lstRows = new ArrayList();
 			try
 			{
 				if (di.Parent != null)
 				{
-					MyListViewItem itemUp = new MyListViewItem(new string[] { "..", "", "" });
+					MyListViewItem itemUp = new MyListViewItem(RowTexts("..", "", "", yDateColumn, ySizeColumn));
 					itemUp.Tag = di.Parent;
 					itemUp.ImageIndex = IMG_FOLDER;
-					lvFiles.Items.Add(itemUp);
+					lstRows.Add(itemUp);
 				}
-				foreach (DirectoryInfo d in di.GetDirectories())
+				if (Config.ShowFolderStructure)
 				{
-					MyListViewItem item = new MyListViewItem(new string[] { d.Name, d.LastWriteTime.ToShortDateString(), "" }, 0, gsCurrentDir, CompareDate(d.LastWriteTime), false);
-					item.Tag = d;
-					item.ImageIndex = IMG_FOLDER;
-					lvFiles.Items.Add(item);
+					foreach (DirectoryInfo d in di.GetDirectories())
+					{
+						if (lstRows.Count >= nMaxCount) break;
+						if (!yShowSystem && (d.Attributes & xSystem) != 0) continue;
+						MyListViewItem item = new MyListViewItem(RowTexts(d.Name, d.LastWriteTime.ToShortDateString(), "", yDateColumn, ySizeColumn), 0, gsCurrentDir, CompareDate(d.LastWriteTime), false);
+						item.Tag = d;
+						item.ImageIndex = IMG_FOLDER;
+						lstRows.Add(item);
+					}
 				}
 				foreach (FileInfo f in di.GetFiles())
 				{
-					bool yEncrypted = f.Extension.ToUpper() == gsVCExtensionExt;
-					MyListViewItem item = new MyListViewItem(new string[] { f.Name, f.LastWriteTime.ToShortDateString(), MakeFileSizeString(f.Length) }, f.Length, gsCurrentDir, CompareDate(f.LastWriteTime), yEncrypted);
+					if (lstRows.Count >= nMaxCount) break;
+					bool yEncrypted = IsEncryptedFile(f.Name);
+					if ((!yShowSystem && (f.Attributes & xSystem) != 0) || !(yEncrypted ? yShowEncrypted : yShowDecrypted) ||
+						!PassesFilter(f.Name, yInclude, sInclude, yExclude, sExclude)) continue;
+					MyListViewItem item = new MyListViewItem(RowTexts(f.Name, f.LastWriteTime.ToShortDateString(), MakeFileSizeString(f.Length), yDateColumn, ySizeColumn), f.Length, gsCurrentDir, CompareDate(f.LastWriteTime), yEncrypted);
 					item.Tag = f;
-					item.ImageIndex = yEncrypted ? IMG_DOCUMENT_CRYPT : IMG_DOCUMENT;
-					lvFiles.Items.Add(item);
+					item.ImageIndex = GetIconIndex(f, yEncrypted);
+					lstRows.Add(item);
 				}
 			}
 			catch (Exception x)
 			{
 				AddLogging("Error reading data from: " + gsCurrentDir + " " + x.Message);
 			}
+			lvFiles.Items.AddRange((ListViewItem[])lstRows.ToArray(typeof(ListViewItem)));
+			lvFiles.Sort();
+			if (Config.ListColAutoSize) lvFiles.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
 			lvFiles.EndUpdate();
 			lvFiles_SelectedIndexChanged(this, null);
+		}
+
+		/// <summary>
+		/// The texts of the visible columns.
+		/// </summary>
+		private static string[] RowTexts(string sName, string sDate, string sSize, bool yDateColumn, bool ySizeColumn)
+		{
+			ArrayList lstTexts = new ArrayList();
+			lstTexts.Add(sName);
+			if (yDateColumn) lstTexts.Add(sDate);
+			if (ySizeColumn) lstTexts.Add(sSize);
+			return (string[])lstTexts.ToArray(typeof(string));
+		}
+
+		/// <summary>
+		/// The device's icon of the file type, kept for at most IconCacheSize types; the bundled
+		/// document pictures where the device gives none.
+		/// </summary>
+		private int GetIconIndex(FileInfo f, bool yEncrypted)
+		{
+			string sType = f.Extension.ToUpper();
+			if (htIconCache.ContainsKey(sType)) return (int)htIconCache[sType];
+
+			int nIndex = yEncrypted ? IMG_DOCUMENT_CRYPT : IMG_DOCUMENT;
+			if (htIconCache.Count < Config.IconCacheSize)
+			{
+				bool yIsDefaultIcon = false;
+				int nDefaultIconIndex = -1;
+				Icon xIcon = SystemIcon.GetIcon(f.FullName, true, ref yIsDefaultIcon, ref nDefaultIconIndex);
+				if (xIcon != null)
+				{
+					ilIcons.Images.Add(xIcon);
+					nIndex = ilIcons.Images.Count - 1;
+				}
+				htIconCache[sType] = nIndex;
+			}
+			return nIndex;
 		}
 
 		private static int CompareDate(DateTime dt)
@@ -530,8 +748,62 @@ namespace visCrypt
 			MyListViewItem item = SelectedItem();
 			if (item != null && item.Tag is DirectoryInfo)
 			{
-				gsCurrentDir = ((DirectoryInfo)item.Tag).FullName;
-				FillList();
+				OpenFolder(((DirectoryInfo)item.Tag).FullName);
+			}
+		}
+
+		/// <summary>
+		/// Sorts by the tapped column; tapping it again reverses the order.
+		/// </summary>
+		private void lvFiles_ColumnClick(object sender, ColumnClickEventArgs e)
+		{
+			ColumnHeader ch = lvFiles.Columns[e.Column];
+			int nSortBy = (ch == chDate) ? ListSorter.SORT_DATE : (ch == chSize) ? ListSorter.SORT_SIZE : ListSorter.SORT_NAME;
+			xSorter.yDescending = (nSortBy == xSorter.nSortBy) && !xSorter.yDescending;
+			xSorter.nSortBy = nSortBy;
+			lvFiles.Sort();
+		}
+
+		/// <summary>
+		/// Widths that the user sets are kept, unless they are fitted to the content.
+		/// </summary>
+		private void lvFiles_ColumnWidthChanged(object sender, ColumnWidthChangedEventArgs e)
+		{
+			if (Config.ListColAutoSize) return;
+			ColumnHeader ch = lvFiles.Columns[e.ColumnIndex];
+			if (ch == chName) Config.ListColNameWidth = ch.Width;
+			else if (ch == chDate) Config.ListColDateWidth = ch.Width;
+			else Config.ListColSizeWidth = ch.Width;
+		}
+
+		/// <summary>
+		/// Folders first, each kind in the chosen order; the row that goes up stays on top.
+		/// </summary>
+		private class ListSorter : IComparer
+		{
+			public const int SORT_NAME = 0;
+			public const int SORT_DATE = 1;
+			public const int SORT_SIZE = 2;
+
+			public int nSortBy = SORT_NAME;
+			public bool yDescending = false;
+
+			private static int Rank(MyListViewItem item)
+			{
+				if (item.sPath == "") return 0;
+				return (item.Tag is DirectoryInfo) ? 1 : 2;
+			}
+
+			public int Compare(object a, object b)
+			{
+				MyListViewItem x = (MyListViewItem)a;
+				MyListViewItem y = (MyListViewItem)b;
+				int n = Rank(x) - Rank(y);
+				if (n != 0) return n;
+				if (nSortBy == SORT_DATE) n = x.iCompareDate.CompareTo(y.iCompareDate);
+				else if (nSortBy == SORT_SIZE) n = x.iSize.CompareTo(y.iSize);
+				else n = string.Compare(x.Text, y.Text, StringComparison.CurrentCultureIgnoreCase);
+				return yDescending ? -n : n;
 			}
 		}
 
@@ -646,7 +918,11 @@ namespace visCrypt
 
 		private void miSettings_Click(object sender, EventArgs e)
 		{
-			if (new frmSettings2().ChangeSettings()) FillList();
+			if (new frmSettings2().ChangeSettings())
+			{
+				ApplyListSettings();
+				FillList();
+			}
 		}
 
 		/// <summary>
@@ -658,6 +934,116 @@ namespace visCrypt
 			if (!DefineLogin())
 			{
 				frmLogin.RefreshVkData();
+			}
+		}
+
+		/// <summary>
+		/// Each view menu item switches its setting.
+		/// </summary>
+		private void miViewOption_Click(object sender, EventArgs e)
+		{
+			bool yValue = !((MenuItem)sender).Checked;
+			if (sender == miShowEncrypted) Config.ShowEncryptedFiles = yValue;
+			else if (sender == miShowDecrypted) Config.ShowDecryptedFiles = yValue;
+			else if (sender == miShowSystem) Config.ShowSystemFiles = yValue;
+			else if (sender == miShowFolders) Config.ShowFolderStructure = yValue;
+			else if (sender == miShowFavorites) Config.ShowFavorites = yValue;
+			else if (sender == miDateColumn) Config.DateColumnVisible = yValue;
+			else if (sender == miSizeColumn) Config.SizeColumnVisible = yValue;
+			ApplyListSettings();
+			FillList();
+		}
+
+		private static ArrayList GetFavorites()
+		{
+			ArrayList lstDirs = new ArrayList();
+			for (int i = 0; i < MAX_FAVORITES; i++)
+			{
+				string sDir = Config.Favorites.get(i);
+				if (sDir.Length > 0) lstDirs.Add(sDir);
+			}
+			return lstDirs;
+		}
+
+		private static void SetFavorites(ArrayList lstDirs)
+		{
+			for (int i = 0; i < MAX_FAVORITES; i++)
+			{
+				Config.Favorites.set((i < lstDirs.Count) ? (string)lstDirs[i] : "", i);
+			}
+		}
+
+		private void miAddFavorite_Click(object sender, EventArgs e)
+		{
+			ArrayList lstDirs = GetFavorites();
+			if (!lstDirs.Contains(gsCurrentDir) && lstDirs.Count < MAX_FAVORITES) lstDirs.Add(gsCurrentDir);
+			SetFavorites(lstDirs);
+			FillFolderMenu(miFavorites, 2, lstDirs);
+		}
+
+		private void miRemoveFavorite_Click(object sender, EventArgs e)
+		{
+			ArrayList lstDirs = GetFavorites();
+			lstDirs.Remove(gsCurrentDir);
+			SetFavorites(lstDirs);
+			FillFolderMenu(miFavorites, 2, lstDirs);
+		}
+
+		/// <summary>
+		/// The folder becomes the newest of the last viewed folders.
+		/// </summary>
+		private void AddLastViewedDir(string sDir)
+		{
+			ArrayList lstDirs = new ArrayList();
+			lstDirs.Add(sDir);
+			for (int i = 0; i < MAX_LASTVIEWEDDIRS && lstDirs.Count < MAX_LASTVIEWEDDIRS; i++)
+			{
+				string s = Config.LastViewedDir.get(i);
+				if (s.Length > 0 && s != sDir) lstDirs.Add(s);
+			}
+			for (int i = 0; i < lstDirs.Count; i++)
+			{
+				Config.LastViewedDir.set((string)lstDirs[i], i);
+			}
+			FillFolderMenu(miLastFolders, 0, lstDirs);
+		}
+
+		/// <summary>
+		/// Behind the first nFixed items of the menu, one item for each folder, that opens it.
+		/// </summary>
+		private void FillFolderMenu(MenuItem miParent, int nFixed, ArrayList lstDirs)
+		{
+			while (miParent.MenuItems.Count > nFixed) miParent.MenuItems.RemoveAt(nFixed);
+			foreach (string sDir in lstDirs)
+			{
+				miParent.MenuItems.Add(new MenuItem(sDir, new EventHandler(miFolder_Click)));
+			}
+		}
+
+		private void miFolder_Click(object sender, EventArgs e)
+		{
+			OpenFolder(((MenuItem)sender).Text);
+		}
+
+		/// <summary>
+		/// Every tap and key press counts as the user's last action.
+		/// </summary>
+		public bool PreFilterMessage(ref Message m)
+		{
+			if (m.Msg == WM_KEYDOWN || m.Msg == WM_LBUTTONDOWN) Config.LastProgramActivation = DateTime.Now;
+			return false;
+		}
+
+		/// <summary>
+		/// After ShutdownAfterTimeMinutes without a user action (0: never) the program quits.
+		/// </summary>
+		private void tmrShutdown_Tick(object sender, EventArgs e)
+		{
+			int nMinutes = Config.ShutdownAfterTimeMinutes;
+			if (nMinutes > 0 && DateTime.Now - Config.LastProgramActivation > TimeSpan.FromMinutes(nMinutes))
+			{
+				tmrShutdown.Enabled = false;
+				Close();
 			}
 		}
 
