@@ -62,8 +62,6 @@ namespace dorlato {
 				gfx.FillRectangle(brush, rectBounds.Left + 1, rectBounds.Top + 1, rectBounds.Width - 2, rectBounds.Height - 2);
 				brush.Dispose();
 
-				gfx.Dispose();
-
 				return;
 			}
 
