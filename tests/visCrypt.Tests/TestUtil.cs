@@ -21,6 +21,33 @@ namespace visCrypt.Tests
 		static TestUtil()
 		{
 			dorlatoLocalization.LoadTextResources(new Config(), "en");
+			EnterByTrial();
+		}
+
+		/// <summary>
+		/// The tests begin behind the program's licence check, passed as a user passes it: with the
+		/// registration form's trial button.
+		/// </summary>
+		private static void EnterByTrial()
+		{
+			Timer xTimer = new Timer();
+			xTimer.Interval = 100;
+			xTimer.Tick += delegate
+			{
+				foreach (Form frm in Application.OpenForms)
+				{
+					if (frm is dorlatoRegForm)
+					{
+						xTimer.Stop();
+						Call(frm, "miOK_Click", frm, EventArgs.Empty);
+						return;
+					}
+				}
+			};
+			xTimer.Start();
+			bool yIn = (bool)Call(new frmMain(), "CheckLicense");
+			xTimer.Stop();
+			if (!yIn) throw new InvalidOperationException("the trial did not let the tests in");
 		}
 
 		public static object Call(object obj, string sMethod, params object[] args)
