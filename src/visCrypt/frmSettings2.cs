@@ -829,9 +829,11 @@ namespace visCrypt
         this.glChanged = true;
         this.txtColor.BackColor = c;
       }
-      // The focus returns to the active control when the dialog closes: make that the next box,
-      // so that the colour box does not open the dialog again.
+      // The focus returns to the active control when the dialog closes: make that the next box;
+      // and once the tap that opened the dialog is handled, the colour box lets go of the pointer.
+      // Else the colour box would open the dialog again.
       this.ActiveControl = this.chkFontBold;
+      this.BeginInvoke(new MethodInvoker(delegate { this.txtColor.Capture = false; }));
       this.txtColor.Enabled = true;
     }
 
