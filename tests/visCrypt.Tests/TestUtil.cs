@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using dorlato;
@@ -73,9 +74,10 @@ namespace visCrypt.Tests
 		}
 
 		/// <summary>
-		/// Runs the action and closes every message box it shows; returns how many there were.
+		/// Runs the action and closes every message box it shows, with the button of that text when
+		/// one is named; returns how many there were.
 		/// </summary>
-		public static int WithMessageBoxes(Action action)
+		public static int WithMessageBoxes(Action action, string sButton = null)
 		{
 			int nClosed = 0;
 			Timer xTimer = new Timer();
@@ -87,7 +89,8 @@ namespace visCrypt.Tests
 					if (frm.GetType().FullName.Contains("MessageBox"))
 					{
 						nClosed++;
-						frm.Close();
+						Button btn = frm.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == sButton);
+						if (btn != null) btn.PerformClick(); else frm.Close();
 						return;
 					}
 				}
