@@ -499,8 +499,19 @@ namespace visCrypt
 		{
 			ArrayList lstFiles = new ArrayList();
 			CollectCryptFiles(new DirectoryInfo(sDir), yEncrypt, yRecursive, lstFiles);
+			bool yInclude = Config.FilterFolderIncludeEnabled;
+			bool yExclude = Config.FilterFolderExcludeEnabled;
+			string sInclude = Config.FilterFolderIncludeText;
+			string sExclude = Config.FilterFolderExcludeText;
 			long nByteMax = 0;
-			foreach (FileInfo f in lstFiles) nByteMax += f.Length;
+			for (int i = lstFiles.Count - 1; i >= 0; i--)
+			{
+				FileInfo f = (FileInfo)lstFiles[i];
+				if (PassesFilter(f.Name, yInclude, sInclude, yExclude, sExclude))
+					nByteMax += f.Length;
+				else
+					lstFiles.RemoveAt(i);
+			}
 
 			long nBytePos = 0;
 			glCancelEncryption = false;
@@ -708,7 +719,7 @@ namespace visCrypt
 		/// <summary>
 		/// True when the extension (without its dot) is in the semicolon list, e.g. "TXT;DOCX;".
 		/// </summary>
-		public static bool ExtensionInList(string sName, string sList)
+		private static bool ExtensionInList(string sName, string sList)
 		{
 			string sExt = dorlatoUtil.ExtractFileExt(sName).TrimStart('.').ToUpper();
 			return sExt.Length > 0 && (";" + sList.ToUpper() + ";").IndexOf(";" + sExt + ";") >= 0;
@@ -724,11 +735,7 @@ namespace visCrypt
 		{
 			foreach (FileInfo f in di.GetFiles())
 			{
-				if (IsEncryptedFile(f.Name) != yEncrypt &&
-					PassesFilter(f.Name, Config.FilterFolderIncludeEnabled, Config.FilterFolderIncludeText, Config.FilterFolderExcludeEnabled, Config.FilterFolderExcludeText))
-				{
-					lstFiles.Add(f);
-				}
+				if (IsEncryptedFile(f.Name) != yEncrypt) lstFiles.Add(f);
 			}
 			if (!yRecursive) return;
 			foreach (DirectoryInfo d in di.GetDirectories())
