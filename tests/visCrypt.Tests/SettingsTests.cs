@@ -7,36 +7,13 @@ namespace visCrypt.Tests
 {
 	public class SettingsTests
 	{
-		/// <summary>
-		/// Runs the action on the dialog of type T as soon as it shows.
-		/// </summary>
-		private static Timer OnShown<T>(Action<T> action) where T : Form
-		{
-			Timer xTimer = new Timer();
-			xTimer.Interval = 100;
-			xTimer.Tick += delegate
-			{
-				foreach (Form frm in Application.OpenForms)
-				{
-					if (frm is T && frm.Visible)
-					{
-						xTimer.Stop();
-						action((T)frm);
-						return;
-					}
-				}
-			};
-			xTimer.Start();
-			return xTimer;
-		}
-
 		[Fact]
 		public void ThePagesSaveTheirValues()
 		{
 			Config.EnableLogging = false;
 			Config.ShutdownAfterTime = 2;
 			bool yChanged = false;
-			OnShown<frmSettings2>(frm =>
+			TestUtil.OnShown<frmSettings2>(frm =>
 			{
 				TestUtil.Field<CheckBox>(frm, "chkEnableLogging").Checked = true;
 				TestUtil.Field<ComboBox>(frm, "cboLanguage").SelectedIndex = 2;
@@ -64,14 +41,14 @@ namespace visCrypt.Tests
 		[Fact]
 		public void TheColourPickerHandsBackTheTappedSwatchOrNothing()
 		{
-			OnShown<frmSelectColor>(frm =>
+			TestUtil.OnShown<frmSelectColor>(frm =>
 			{
 				TestUtil.Call(frm, "Swatch_Click", TestUtil.Field<Panel[]>(frm, "apnlSwatch")[5], EventArgs.Empty);
 				TestUtil.Call(frm, "miOK_Click", frm, EventArgs.Empty);
 			});
 			Assert.Equal(Color.Red.ToArgb(), new frmSelectColor().GetColor(Color.Black).ToArgb());
 
-			OnShown<frmSelectColor>(frm =>
+			TestUtil.OnShown<frmSelectColor>(frm =>
 			{
 				TestUtil.Call(frm, "Swatch_Click", TestUtil.Field<Panel[]>(frm, "apnlSwatch")[5], EventArgs.Empty);
 				TestUtil.Call(frm, "miCancel_Click", frm, EventArgs.Empty);

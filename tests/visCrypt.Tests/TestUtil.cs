@@ -31,24 +31,31 @@ namespace visCrypt.Tests
 		/// </summary>
 		private static void EnterByTrial()
 		{
+			OnShown<dorlatoRegForm>(frm => Call(frm, "miOK_Click", frm, EventArgs.Empty));
+			bool yIn = (bool)Call(new frmMain(), "CheckLicense");
+			if (!yIn) throw new InvalidOperationException("the trial did not let the tests in");
+		}
+
+		/// <summary>
+		/// Runs the action on the dialog of type T as soon as it shows.
+		/// </summary>
+		public static void OnShown<T>(Action<T> action) where T : Form
+		{
 			Timer xTimer = new Timer();
 			xTimer.Interval = 100;
 			xTimer.Tick += delegate
 			{
 				foreach (Form frm in Application.OpenForms)
 				{
-					if (frm is dorlatoRegForm)
+					if (frm is T && frm.Visible)
 					{
 						xTimer.Stop();
-						Call(frm, "miOK_Click", frm, EventArgs.Empty);
+						action((T)frm);
 						return;
 					}
 				}
 			};
 			xTimer.Start();
-			bool yIn = (bool)Call(new frmMain(), "CheckLicense");
-			xTimer.Stop();
-			if (!yIn) throw new InvalidOperationException("the trial did not let the tests in");
 		}
 
 		public static object Call(object obj, string sMethod, params object[] args)
