@@ -442,9 +442,18 @@ namespace visCrypt
 				System.Threading.Thread.Sleep(25);
 				Application.DoEvents();
 			}
-			// Mono leaves this window disabled when the wizard's dialog ends after opening the login
-			Enabled = true;
+			FocusList();
 			return LoggedIn();
+		}
+
+		/// <summary>
+		/// After a dialog: under Mono one that ends with Hide() leaves this window disabled, and none
+		/// hands the focus back to the list, which then shows no selection and takes no keys.
+		/// </summary>
+		private void FocusList()
+		{
+			Enabled = true;
+			lvFiles.Focus();
 		}
 		#endregion
 
@@ -836,6 +845,7 @@ namespace visCrypt
 			{
 				DirectoryCrypt(((DirectoryInfo)item.Tag).FullName, frmLogin.GetCryptPassword(), this, yEncrypt, true, true);
 				Menu = mnuMain;
+				FocusList();
 				return;
 			}
 
@@ -853,6 +863,7 @@ namespace visCrypt
 				if (!yEncrypt && Config.ExecuteOnDecrypt) OpenAndReencrypt(sResult, item.sPath);
 			}
 			FillList();
+			FocusList();
 		}
 
 		/// <summary>
@@ -911,6 +922,7 @@ namespace visCrypt
 			MyListViewItem item = SelectedItem();
 			if (item == null || !(item.Tag is FileInfo)) return;
 			new frmFileinfo2(this, item.GetFullFilename(), false).ShowDialog();
+			FocusList();
 		}
 
 		/// <summary>
@@ -921,6 +933,7 @@ namespace visCrypt
 			MyListViewItem item = SelectedItem();
 			string sDir = (item != null && item.Tag is DirectoryInfo) ? ((DirectoryInfo)item.Tag).FullName : gsCurrentDir;
 			new frmFolderinfo(this, sDir, false).ShowDialog();
+			FocusList();
 		}
 
 		private void miSettings_Click(object sender, EventArgs e)
@@ -930,6 +943,7 @@ namespace visCrypt
 				ApplyListSettings();
 				FillList();
 			}
+			FocusList();
 		}
 
 		/// <summary>

@@ -47,6 +47,20 @@ namespace visCrypt.Tests
 		}
 
 		[Fact]
+		public void TheListTakesTapsAndKeysAgainAfterADialog()
+		{
+			string sDir = TestUtil.NewFolder();
+			File.WriteAllText(Path.Combine(sDir, "a.txt"), "a");
+			frmMain frm = LoggedInMain(sDir);
+			Select(frm, "a.txt");
+			TestUtil.OnShown<frmFileinfo2>(dlg => TestUtil.Call(dlg, "miCancel_Click", dlg, EventArgs.Empty));
+			TestUtil.Call(frm, "miFileinfo_Click", frm, EventArgs.Empty);
+			Assert.True(frm.Enabled);
+			Assert.True(TestUtil.Field<ListView>(frm, "lvFiles").Focused);
+			frm.Close();
+		}
+
+		[Fact]
 		public void DirectoryCryptFollowsTheFolderFilter()
 		{
 			Config.DeleteOrgFileAfterCrypt = true;
