@@ -132,8 +132,8 @@ namespace visCrypt
 
 		public void DockBottom()
 		{
-			this.Location = new System.Drawing.Point(0, this.Parent.Height - this.Height);
-			this.Width = this.Parent.Width;
+			this.Location = new System.Drawing.Point(0, this.Parent.ClientSize.Height - this.Height);
+			this.Width = this.Parent.ClientSize.Width;
 
 			if (glIsFolderEncryption)
 			{

@@ -40,6 +40,18 @@ namespace visCrypt.Tests
 		}
 
 		[Fact]
+		public void TheBarDocksAtTheBottomOfTheWindowUnderItsMenu()
+		{
+			frmMain frm = new frmMain();
+			frm.Show();
+			FileCryptor xCrypt = new FileCryptor(PASSWORD, frm, Config.ConfFile, 1);
+			xCrypt.DockBottom();
+			Assert.Equal(frm.ClientSize.Height, xCrypt.Bottom);
+			Assert.Equal(frm.ClientSize.Width, xCrypt.Width);
+			frm.Close();
+		}
+
+		[Fact]
 		public void RefusesWhatItMustNotTouch()
 		{
 			Config.DeleteOrgFileAfterCrypt = true;
