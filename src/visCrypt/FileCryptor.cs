@@ -567,7 +567,7 @@ namespace visCrypt
 
 			if (!IsCryptable(sFullname,gsExclude))
 			{
-				dorlatoUtil.MsgBoxErr(dorlatoLocalization.Get("FileCryptor", "NoEmptyFileEncrypt"));
+				dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get("FileCryptor", "NoEmptyFileEncrypt"), sFile));
 				return "";
 			}
 

@@ -76,6 +76,7 @@ namespace visCrypt.Tests
 			File.WriteAllBytes(sConf, Content(50));
 			Assert.Equal(1, TestUtil.WithMessageBoxes(() => sResult = new FileCryptor(PASSWORD, frm, sDir + "\\visCrypt.conf", 1).encrypt(sDir, "visCrypt.conf")));
 			Assert.Equal("", sResult);
+			Assert.StartsWith("visCrypt.conf ", TestUtil.LastMessageText);
 			Assert.True(File.Exists(sConf));
 		}
 	}

@@ -81,6 +81,11 @@ namespace visCrypt.Tests
 		}
 
 		/// <summary>
+		/// The text of the last message box that WithMessageBoxes closed.
+		/// </summary>
+		public static string LastMessageText;
+
+		/// <summary>
 		/// Runs the action and closes every message box it shows, with the button of that text when
 		/// one is named; returns how many there were.
 		/// </summary>
@@ -96,6 +101,7 @@ namespace visCrypt.Tests
 					if (frm.GetType().FullName.Contains("MessageBox"))
 					{
 						nClosed++;
+						LastMessageText = Field<string>(frm, "msgbox_text");
 						Button btn = frm.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == sButton);
 						if (btn != null) btn.PerformClick(); else frm.Close();
 						return;
