@@ -447,12 +447,13 @@ namespace visCrypt
 		}
 
 		/// <summary>
-		/// After a dialog: under Mono one that ends with Hide() leaves this window disabled, and none
-		/// hands the focus back to the list, which then shows no selection and takes no keys.
+		/// After a dialog: under Mono one that ends with Hide() leaves this window and the hidden login
+		/// form disabled, and none hands the focus back to the list, which then shows no selection and
+		/// takes no keys.
 		/// </summary>
 		private void FocusList()
 		{
-			Enabled = true;
+			Enabled = frmLogin.Enabled = true;
 			lvFiles.Focus();
 		}
 		#endregion

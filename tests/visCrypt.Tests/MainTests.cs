@@ -52,11 +52,15 @@ namespace visCrypt.Tests
 			string sDir = TestUtil.NewFolder();
 			File.WriteAllText(Path.Combine(sDir, "a.txt"), "a");
 			frmMain frm = LoggedInMain(sDir);
+			frmLogin frmLogin = TestUtil.Field<frmLogin>(frm, "frmLogin");
+			frmLogin.Show(); // as at the start: the login form is seen, then hides after the login
+			frmLogin.Hide();
 			Select(frm, "a.txt");
 			TestUtil.OnShown<frmFileinfo2>(dlg => TestUtil.Call(dlg, "miCancel_Click", dlg, EventArgs.Empty));
 			TestUtil.Call(frm, "miFileinfo_Click", frm, EventArgs.Empty);
 			Assert.True(frm.Enabled);
 			Assert.True(TestUtil.Field<ListView>(frm, "lvFiles").Focused);
+			Assert.True(frmLogin.Enabled);
 			frm.Close();
 		}
 
