@@ -432,11 +432,13 @@ namespace visCrypt
 
 		/// <summary>
 		/// The wizard leads into defining the login; the login form that it opens is waited for
-		/// until it hides.
+		/// until it hides. Under Mono the wizard's ShowDialog disables the login form once that has
+		/// been shown, and the wizard ends with Hide(), which does not enable it again.
 		/// </summary>
 		private bool DefineLogin()
 		{
 			new frmWizard(frmLogin).ShowDialog();
+			frmLogin.Enabled = true;
 			while (frmLogin.Visible)
 			{
 				System.Threading.Thread.Sleep(25);
@@ -447,13 +449,12 @@ namespace visCrypt
 		}
 
 		/// <summary>
-		/// After a dialog: under Mono one that ends with Hide() leaves this window and the hidden login
-		/// form disabled, and none hands the focus back to the list, which then shows no selection and
-		/// takes no keys.
+		/// After a dialog: under Mono one that ends with Hide() leaves this window disabled, and none
+		/// hands the focus back to the list, which then shows no selection and takes no keys.
 		/// </summary>
 		private void FocusList()
 		{
-			Enabled = frmLogin.Enabled = true;
+			Enabled = true;
 			lvFiles.Focus();
 		}
 		#endregion

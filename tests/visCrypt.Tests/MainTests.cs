@@ -60,7 +60,29 @@ namespace visCrypt.Tests
 			TestUtil.Call(frm, "miFileinfo_Click", frm, EventArgs.Empty);
 			Assert.True(frm.Enabled);
 			Assert.True(TestUtil.Field<ListView>(frm, "lvFiles").Focused);
-			Assert.True(frmLogin.Enabled);
+
+			// Change login, twice: each time the login form that the wizard opens takes the entry
+			foreach (string sWords in new[] { "first words", "second words" })
+			{
+				bool yEnabled = false;
+				TestUtil.OnShown<frmWizard>(dlg =>
+				{
+					TestUtil.Field<CheckBox>(dlg, "chkText").Checked = true;
+					TestUtil.WithMessageBoxes(() => TestUtil.Call(dlg, "miNext_Click", dlg, EventArgs.Empty));
+					TestUtil.OnShown<frmLogin>(dlgLogin =>
+					{
+						yEnabled = dlgLogin.Enabled;
+						TextBox txt = TestUtil.Field<TextBox>(dlgLogin.myVkPanel, "txtPassword");
+						txt.Text = sWords;
+						TestUtil.PressOK(dlgLogin);
+						txt.Text = sWords;
+						TestUtil.PressOK(dlgLogin);
+					});
+				});
+				TestUtil.Call(frm, "miChangeLogin_Click", frm, EventArgs.Empty);
+				Assert.True(yEnabled);
+				Assert.True(frmLogin.myVkPanel.PasswordOK(sWords));
+			}
 			frm.Close();
 		}
 
