@@ -52,7 +52,7 @@ namespace visCrypt
 		[DllImport(dllfile)]
 		public static extern int Decrypt(byte[] abData, int iBlockCount, byte[] abKey);
 
-		[DllImport(dllfile)]
+		[DllImport(dllfile, SetLastError = true)]
 		public static extern IntPtr GetFileHandle(String sFile);
 
 		[DllImport(dllfile)]
@@ -92,7 +92,8 @@ namespace visCrypt
 			sPassword = Password.PadRight(iPasswordLength, ' ');
 			abPassword = new Byte[iPasswordLength];
 
-			for (int i = 0; i < sPassword.Length; i++)
+			// the key is the password's first iPasswordLength characters
+			for (int i = 0; i < iPasswordLength; i++)
 			{
 				abPassword[i] = (Byte)sPassword[i];
 			}
@@ -322,19 +323,19 @@ namespace visCrypt
 						lblFilename.Refresh();
 						Application.DoEvents();
 
-						FileStream xInputFile = File.OpenWrite(sFullname);
-
-						int nCounter = 0;
-						int nBufferSize = 512;
-						byte[] abBuffer = new byte[nBufferSize];
-
-						while (nCounter < nInputFileSize)
+						// the stream is closed on a failed write too, so that the next try can open the file
+						using (FileStream xInputFile = File.OpenWrite(sFullname))
 						{
-							xInputFile.Write(abBuffer, 0, nBufferSize);
-							nCounter += nBufferSize;
-						}
+							int nCounter = 0;
+							int nBufferSize = 512;
+							byte[] abBuffer = new byte[nBufferSize];
 
-						xInputFile.Close();
+							while (nCounter < nInputFileSize)
+							{
+								xInputFile.Write(abBuffer, 0, nBufferSize);
+								nCounter += nBufferSize;
+							}
+						}
 
 						File.Delete(sFullname);
 						yErr = false;
@@ -571,6 +572,13 @@ namespace visCrypt
 				return "";
 			}
 
+			// the header holds the plain size in 32 bits: a larger file is refused, not cut
+			if (new FileInfo(sFullname).Length > int.MaxValue)
+			{
+				dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get("FileCryptor", "FileTooLarge"), sFile));
+				return "";
+			}
+
 			if (iFilesize == 0)
 			{
 				dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get("FileCryptor", "NoEmptyFileEncrypt"), sFile));
@@ -613,6 +621,7 @@ namespace visCrypt
 			}
 			catch
 			{
+				InputFile.Close();
 				dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get("FileCryptor", "NoTargetFileOpenPossible"), (sFile + "." + gsExtension)));
 				return "";
 			}

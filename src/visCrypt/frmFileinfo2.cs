@@ -458,12 +458,21 @@ namespace visCrypt{
                f.Attributes=gxAttributes;
                f.Refresh();
                if(txtFilename.Text!=gsFilename){
-                  // Avoids a doubled separator when the file lies in the root directory.
-                  if(gsDirectory==gsBaseDir){
-                     f.MoveTo(gsDirectory+txtFilename.Text);
-                  }else{
-                     f.MoveTo(gsDirectory+"\\"+txtFilename.Text);
+                  // A name that is taken or not allowed is refused, and the dialog stays open.
+                  try{
+                     // Avoids a doubled separator when the file lies in the root directory.
+                     if(gsDirectory==gsBaseDir){
+                        f.MoveTo(gsDirectory+txtFilename.Text);
+                     }else{
+                        f.MoveTo(gsDirectory+"\\"+txtFilename.Text);
+                     }
+                  }catch{
+                     dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get(this,"RenameFailed"),txtFilename.Text));
+                     return;
                   }
+                  // The dialog, shown again, works on the file under its new name.
+                  gsFullname=f.FullName;
+                  gsFilename=f.Name;
                }
 
                dorlatoUtil.SIPEnabled=false;

@@ -324,8 +324,8 @@ namespace visCrypt
             FolderInfo fi = (FolderInfo)qInData.Dequeue();         
             if (fi != null)
             {
-                // A root base directory already ends in a separator, so none is added.
-                if (fi.sBaseDir == "\\")
+                // The base directory already ends in a separator (see Init), so none is added.
+                if (fi.sBaseDir.EndsWith("\\") || fi.sBaseDir.EndsWith("/"))
                     GetFolderInfo(fi.sBaseDir + fi.sFolderName, fi);
                 else
                     GetFolderInfo(fi.sBaseDir + "\\" + fi.sFolderName, fi);
@@ -334,8 +334,15 @@ namespace visCrypt
             // entry.
             qOutData.Enqueue(fi);
 
-            // Invoke runs UpdateInfo on the UI thread and blocks until it returns.
-            this.Invoke(new EventHandler(UpdateInfo));
+            // Invoke runs UpdateInfo on the UI thread and blocks until it returns. A form closed
+            // during the scan has nothing left to show, and the worker just ends.
+            try
+            {
+                this.Invoke(new EventHandler(UpdateInfo));
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         public void UpdateInfo(object sender, EventArgs e)
@@ -452,7 +459,7 @@ namespace visCrypt
         {            
             this.pnlTop.Width = this.Width;
             this.pnlTitle.Width = this.Width;
-            this.lblFilename.Width = this.Width - lblFilename.Left - 5 * dorlato.dorlatoUtil.HiResFactor;            
+            this.lblFilenameValue.Width = this.Width - lblFilenameValue.Left - 5 * dorlato.dorlatoUtil.HiResFactor;            
             this.lblPathValue.Width = this.Width - lblPathValue.Left - 5 * dorlato.dorlatoUtil.HiResFactor;
             // The path is shortened again to fit the new label width.
             lblPathValue.Text = frmMain.GetDirHeader(this, gsDirectory, lblPathValue.Width, lblPath.Font);

@@ -350,8 +350,10 @@ namespace visCrypt
 				picCellsizeMedium.Visible = true;
 				picCellsizeSmall.Visible = true;
 				// pnlMark is a gray frame iFrame pixels wider on each side than the selected
-				// cell-size picture; it is reset to the big one whenever step 2 is entered.
+				// cell-size picture; it and the cell size are reset to the big one whenever step 2
+				// is entered.
 				pnlMark.Bounds = new Rectangle(picCellsizeBig.Left - iFrame,picCellsizeBig.Top - iFrame,picCellsizeBig.Width + 2*iFrame,picCellsizeBig.Height + 2*iFrame);
+				xVkInfo.nCellSize = (short) picCellsizeBig.Width;
 				pnlMark.Visible = true;
 			}
 		}
@@ -414,7 +416,9 @@ namespace visCrypt
 			SolidBrush xBlack = new SolidBrush(Color.Black);
 			SolidBrush xWhite = new SolidBrush(Color.WhiteSmoke);
 			Rectangle xTarget = new Rectangle(0,0,picPreview.Width,picPreview.Height);
-			// xHelp is a new bitmap each time and stays assigned to picPreview.Image.
+			// xHelp is a new bitmap each time and stays assigned to picPreview.Image; the one it
+			// replaces is let go.
+			if (xHelp != null) xHelp.Dispose();
 			xHelp = new Bitmap(picPreview.Width,picPreview.Height);
 			Graphics xGraph = Graphics.FromImage(xHelp);
 			xGraph.FillRectangle(xBlack,xTarget);
@@ -426,11 +430,16 @@ namespace visCrypt
 				// Draws the xSource section of the picture into xPreview; both must be computed by
 				// Picture_ScaleChanged first.
 				xGraph.DrawImage(xRawImage,xPreview,xSource.Left,xSource.Top,xSource.Width,xSource.Height,GraphicsUnit.Pixel,xImageAttributes);
-				xGraph.Dispose();
-				xRawImage.Dispose();
-				xRawImage = null;
 			}
 			catch{
+			}
+			finally{
+				xGraph.Dispose();
+				if (xRawImage != null) xRawImage.Dispose();
+				xRawImage = null;
+				xBlack.Dispose();
+				xWhite.Dispose();
+				xImageAttributes.Dispose();
 			}
 			picPreview.Image = xHelp;
 		}
@@ -597,15 +606,15 @@ namespace visCrypt
 				}
 				else if ((xImageSize.Width > this.ClientRectangle.Width) && (xImageSize.Height <= this.ClientRectangle.Height)){
 					iTargetHeight = xImageSize.Height;
-					iTargetWidth = this.ClientRectangle.Width;
-					yLeft = xImageSize.Width*this.ClientRectangle.Height/xImageSize.Height/2 - this.ClientRectangle.Width/2;
+					iTargetWidth = this.ClientRectangle.Width*xImageSize.Height/this.ClientRectangle.Height;
+					yLeft = xImageSize.Width/2 - iTargetWidth/2;
 					yTop = 0;
 				}
 				else if ((xImageSize.Width <= this.ClientRectangle.Width) && (xImageSize.Height > this.ClientRectangle.Height)){
-					iTargetHeight = this.ClientRectangle.Height;
+					iTargetHeight = this.ClientRectangle.Height*xImageSize.Width/this.ClientRectangle.Width;
 					iTargetWidth = xImageSize.Width;
 					yLeft = 0;
-					yTop = xImageSize.Height*this.ClientRectangle.Width/xImageSize.Width/2 - this.ClientRectangle.Height/2;
+					yTop = xImageSize.Height/2 - iTargetHeight/2;
 				}
 				else if (this.ClientRectangle.Width - xImageSize.Width > this.ClientRectangle.Height - xImageSize.Height){
 					iTargetWidth = xImageSize.Width;

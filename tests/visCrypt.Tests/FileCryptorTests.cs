@@ -34,7 +34,8 @@ namespace visCrypt.Tests
 			Assert.Equal(16 + 2 * 32768 + 128, abCrypted.Length);
 			Assert.NotEqual(abPlain[0], abCrypted[16]);
 
-			string sPlain = new FileCryptor(PASSWORD, frm, Config.ConfFile, 4711).decrypt(sDir, "a.txt.VCY");
+			// the key is the password's first 32 characters, what stands past them is cut off
+			string sPlain = new FileCryptor(PASSWORD.PadRight(32) + "past the key", frm, Config.ConfFile, 4711).decrypt(sDir, "a.txt.VCY");
 			Assert.Equal(abPlain, File.ReadAllBytes(sPlain));
 			Assert.False(File.Exists(sCrypted));
 		}
@@ -78,6 +79,14 @@ namespace visCrypt.Tests
 			Assert.Equal("", sResult);
 			Assert.StartsWith("visCrypt.conf ", TestUtil.LastMessageText);
 			Assert.True(File.Exists(sConf));
+
+			// a file past the header's 32-bit size (sparse, so it takes no room)
+			string sLarge = Path.Combine(sDir, "large.bin");
+			using (FileStream xStream = File.Create(sLarge)) xStream.SetLength(3L << 30);
+			Assert.Equal(1, TestUtil.WithMessageBoxes(() => sResult = new FileCryptor(PASSWORD, frm, Config.ConfFile, 1).encrypt(sDir, "large.bin")));
+			Assert.Equal("", sResult);
+			Assert.Equal(3L << 30, new FileInfo(sLarge).Length);
+			File.Delete(sLarge);
 		}
 	}
 }

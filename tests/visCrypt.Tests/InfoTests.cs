@@ -27,6 +27,15 @@ namespace visCrypt.Tests
 			Assert.False(File.Exists(sFile));
 			Assert.True((File.GetAttributes(sNew) & FileAttributes.ReadOnly) != 0);
 			Assert.Equal("new.txt", TestUtil.Field<ListView>(frmMain, "lvFiles").Items[1].Text);
+
+			// the dialog, shown again, saves under the new name
+			Assert.Equal(1, TestUtil.WithMessageBoxes(() => TestUtil.Call(frm, "miSave_Click", frm, EventArgs.Empty), "Yes"));
+			// a name the folder holds already is refused with a message, and both files stay
+			File.WriteAllText(Path.Combine(sDir, "other.txt"), "x");
+			TestUtil.Field<TextBox>(frm, "txtFilename").Text = "other.txt";
+			Assert.Equal(2, TestUtil.WithMessageBoxes(() => TestUtil.Call(frm, "miSave_Click", frm, EventArgs.Empty), "Yes"));
+			Assert.True(File.Exists(sNew));
+			Assert.Equal("x", File.ReadAllText(Path.Combine(sDir, "other.txt")));
 			File.SetAttributes(sNew, FileAttributes.Normal);
 			frmMain.Close();
 		}

@@ -80,6 +80,22 @@ namespace visCrypt.Tests
 		}
 
 		[Fact]
+		public void CenterTakesTheMiddleOfAWidePictureInTheScreenProportions()
+		{
+			Config.ConfFile = Path.Combine(TestUtil.NewFolder(), "visCrypt.conf");
+			frmLogin frmLogin = new frmLogin(null);
+			TestUtil.SetField(frmLogin.myVkPanel, "imgVisDoor", new Bitmap(1000, 100));
+			frmWizard frm = new frmWizard(frmLogin);
+			System.Windows.Forms.CheckBox chkCenter = TestUtil.Field<System.Windows.Forms.CheckBox>(frm, "chkPictureCenter");
+			chkCenter.Checked = true;
+			TestUtil.Call(frm, "Picture_ScaleChanged", chkCenter, EventArgs.Empty);
+			vkBase.tVisKeyInfo xInfo = TestUtil.Field<vkBase.tVisKeyInfo>(frm, "xVkInfo");
+			Assert.Equal(100, xInfo.nImageHeight);
+			Assert.Equal(xInfo.nRectangleWidth * 100 / xInfo.nRectangleHeight, xInfo.nImageWidth);
+			Assert.InRange(2 * xInfo.nImageX + xInfo.nImageWidth, 999, 1001);
+		}
+
+		[Fact]
 		public void SettingsFileIsReadBackAndFromTheBackup()
 		{
 			frmLogin frm = TestUtil.DefinePin("2468");
