@@ -407,7 +407,7 @@ namespace dorlato{
             Pen p=new Pen(colBorder);
             gfx.DrawRectangle(p,rectBounds);
             // The image is offset inside the border.
-            gfx.DrawImage(img,new Rectangle(rectBounds.X+gnBorderWidth,rectBounds.Y+gnBorderWidth,rectBounds.Width,rectBounds.Height),0,0,rectBounds.Width,rectBounds.Height,GraphicsUnit.Pixel,attrImage);
+            gfx.DrawImage(img,new Rectangle(rectBounds.X+gnBorderWidth,rectBounds.Y+gnBorderWidth,img.Width,img.Height),0,0,img.Width,img.Height,GraphicsUnit.Pixel,attrImage);
             p.Dispose();
          }
       }
@@ -441,8 +441,10 @@ namespace dorlato{
          }else{
             img=imgNormal;
          }
-         // A new Bitmap is made for every paint.
-         gfx.DrawImage(new Bitmap(img),rectBounds,0,0,rectBounds.Width,rectBounds.Height,GraphicsUnit.Pixel,attrImage);
+         // A new Bitmap is made for every paint, and let go after it.
+         using(Bitmap bmp=new Bitmap(img)){
+            gfx.DrawImage(bmp,rectBounds,0,0,rectBounds.Width,rectBounds.Height,GraphicsUnit.Pixel,attrImage);
+         }
       }
    }
 

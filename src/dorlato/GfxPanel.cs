@@ -34,6 +34,10 @@ namespace dorlato
 		{
 			gyIsDisposed = true;
 			gxDefaultBrush.Dispose();
+			if (imgDoubleBuffer != null)
+			{
+				imgDoubleBuffer.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 		
@@ -146,8 +150,8 @@ namespace dorlato
 		public void HandleFormResize()
 		{
 			Bounds = new Rectangle(rectOldMargin.Left, rectOldMargin.Top,
-														 Parent.Width - rectOldMargin.Width - rectOldMargin.Left,
-														 Parent.Height - rectOldMargin.Height - rectOldMargin.Top);
+														 Parent.ClientSize.Width - rectOldMargin.Width - rectOldMargin.Left,
+														 Parent.ClientSize.Height - rectOldMargin.Height - rectOldMargin.Top);
 		}
 		
 		

@@ -3,8 +3,8 @@ using System.Drawing;
 
 namespace dorlato {
 	/// <summary>
-	/// Progress bar that paints only the newly added part of its fill each time, keeping the
-	/// painted width between calls.
+	/// Progress bar that paints its border, background and fill in full each time, since the
+	/// panel clears its area before it paints its controls.
 	/// </summary>
 	public class GfxProgressBar : GfxControl {
 		protected Color colProgressBar;
@@ -47,31 +47,26 @@ namespace dorlato {
 			Brush brush;
 			Pen pencil;
 
-			// At Minimum the border and background are redrawn and the stored fill width is reset,
-			// so the next paint starts filling from zero.
-			if (Value == Minimum) {//just a border
+			// The border and background are redrawn on every paint and the stored fill width is
+			// reset, so the fill is painted again from zero.
+			gnProgressBarWidth = 0;
 
-				gnProgressBarWidth = 0;
+			//border
+			pencil = new Pen(colBorder);
+			gfx.DrawRectangle(pencil, rectBounds);
+			pencil.Dispose();
 
-				//border
-				pencil = new Pen(colBorder);
-				gfx.DrawRectangle(pencil, rectBounds);
-				
-				//background
-				brush = new SolidBrush(colProgressBack);
-				gfx.FillRectangle(brush, rectBounds.Left + 1, rectBounds.Top + 1, rectBounds.Width - 2, rectBounds.Height - 2);
-				brush.Dispose();
-
-				return;
-			}
+			//background
+			brush = new SolidBrush(colProgressBack);
+			gfx.FillRectangle(brush, rectBounds.Left + 1, rectBounds.Top + 1, rectBounds.Width - 2, rectBounds.Height - 2);
+			brush.Dispose();
 
 			// Maps the value range onto the pixel width. For example, Min 0, Max 200, Value 50 on
 			// a 120-wide bar gives 30.
 			int nNewWidth = (int)Math.Round(((Value - Minimum) * Width)/((double)(Maximum - Minimum)), 0);
 			int nUpdateWidth = nNewWidth - gnProgressBarWidth;
 
-			// Only growth is painted. A value that falls but stays above Minimum leaves the
-			// earlier fill in place.
+			// At Minimum there is no fill.
 			if (nUpdateWidth > 0) {
 				brush = new SolidBrush(colProgressBar);
 				gfx.FillRectangle(brush, new Rectangle(Left + 1 + gnProgressBarWidth, Top + 1, nUpdateWidth, Height - 1));

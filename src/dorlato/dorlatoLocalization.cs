@@ -130,6 +130,7 @@ namespace dorlato
 			if (resStream != null)
 			{
 				string sText = ReadResAsString(resStream);
+				resStream.Close();
 				gxSection.Clear();
 				Hashtable xSection = null;
 				Hashtable xNextSection = null;
@@ -275,7 +276,7 @@ namespace dorlato
 			Hashtable xSection = (Hashtable)gxSection[Object.GetType().Name];
 			if (xSection == null) return;
 			// A control's own caption is stored under a key equal to its type name.
-			if (Object is Control)
+			if (Object is Control && xSection.ContainsKey(Object.GetType().Name))
 				((Control)Object).Text = (string)xSection[Object.GetType().Name];
 			FieldInfo[] infos = Object.GetType().GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
 			object obj;

@@ -266,7 +266,7 @@ namespace dorlato {
 				// Service Pack 2 helpfully maps  DateTime format strings to XML XSD formats <g>
 				// SP1 = 1.0.3316
 				// SP2 = 1.0.5002
-				if (Environment.Version.Major==1 && Environment.Version.Minor==0 && Environment.Version.Build<3316) {
+				if (Environment.Version.Major==1 && Environment.Version.Minor==0 && Environment.Version.Build<5002) {
 					// For SP2 and 3.0 compatibility
 					return false;
 				}
@@ -787,6 +787,10 @@ namespace dorlato {
 		static public void ResizeFormToHiRes(Form frm) {
 			Graphics gfx = frm.CreateGraphics();
 			gfDPIFactor = (96*HiResFactor) / gfx.DpiX; //multiplies 96 DPI by HiResFactor (1 or 2) and divides by the device DPI to get the scaling factor for screen elements
+			// The Graphics served only for the DPI.
+			try {
+				gfx.Dispose();
+			} catch {}
 			// DPIFactor is set as a side effect here and stays 1.0 until a form has been passed
 			// in. At factor 1 on a 96-DPI screen nothing needs scaling.
 			if (HiResFactor==1 && DPIFactor==1.0f) {
@@ -794,9 +798,6 @@ namespace dorlato {
 			}
 				
 			ResizeControlsToHiRes(frm.Controls);
-			try {
-				gfx.Dispose();
-			} catch {}
 		}
 
 		/// <summary>
@@ -1330,6 +1331,12 @@ namespace dorlato {
 		[DllImport("coredll", EntryPoint="ReleaseDC")]
 		static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
 
+		[DllImport("coredll", EntryPoint="SelectObject")]
+		static extern IntPtr SelectObject(IntPtr hDC, IntPtr hObject);
+
+		[DllImport("coredll", EntryPoint="DeleteObject")]
+		static extern bool DeleteObject(IntPtr hObject);
+
 
 		[DllImport("coredll", EntryPoint="GetTextExtentExPoint")] // ANSI
 		private static extern int GetTextExtentExPoint (IntPtr hdc, string lpString, int cchString, int nMaxExtent, out int lpnFit, int[] alpDx, ref Size size);
@@ -1414,10 +1421,15 @@ namespace dorlato {
 			IntPtr hDC = GetDC(hWnd );
 			if (hDC == IntPtr.Zero) return 0;
 
+			// A window's DC holds the system font: fnt is selected into it for the measure.
+			IntPtr hFont = fnt.ToHfont();
+			IntPtr hOldFont = SelectObject(hDC, hFont);
 			// The 100 is only a starting height. DT_CALCRECT makes DrawText measure instead of
 			// draw and move the bottom edge to fit the text.
 			Rectangle rectCalc = new Rectangle(0,0,width,100);
 			DrawText( hDC , text , text.Length , ref rectCalc , DT_CALCRECT | DT_WORDBREAK); 
+			SelectObject(hDC, hOldFont);
+			DeleteObject(hFont);
 			dorlatoUtil.ReleaseDC(hWnd, hDC);
 			return rectCalc.Height;
 		}

@@ -31,7 +31,7 @@ namespace dorlato
 			{
 				if(iDestWidthNow > iMax)
 				{
-					w = (xPicSize.Width * iMax) / iDestWidthNow;
+					w = (xPicSize.Height * iDestWidthNow) / iMax;
 				}
 				else
 				{
@@ -51,7 +51,7 @@ namespace dorlato
 			}
 			else
 			{
-				h = (xPicSize.Height * iDestWidthNow) / iMax;
+				h = (xPicSize.Width * iMax) / iDestWidthNow;
 			}
 
 			int y = (xPicSize.Height - h) / 2;

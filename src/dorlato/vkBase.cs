@@ -202,6 +202,7 @@ namespace dorlato
                 AlphaOffset[i].X = NextRandom(rnd, gsAlphabet.Length);
                 AlphaOffset[i].Y = NextRandom(rnd, gsAlphabet.Length);
             }
+            rnd.Dispose();
         }
 
         public void Reset()

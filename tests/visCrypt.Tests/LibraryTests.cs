@@ -54,6 +54,9 @@ namespace visCrypt.Tests
 			Assert.Equal(new Rectangle(0, 25, 100, 50), visCryptUtil.GetDestRect(xFrame, 200, 100));
 			Assert.Equal(new Rectangle(25, 0, 50, 100), visCryptUtil.GetDestRect(xFrame, 100, 200));
 			Assert.Equal(xFrame, visCryptUtil.GetDestRect(xFrame, 300, 300));
+			// wide frames and pictures, tall frames and pictures
+			Assert.Equal(new Rectangle(75, 0, 150, 100), visCryptUtil.GetDestRect(new Rectangle(0, 0, 300, 100), 150, 100));
+			Assert.Equal(new Rectangle(0, 37, 100, 125), visCryptUtil.GetDestRect(new Rectangle(0, 0, 100, 200), 80, 100));
 		}
 	}
 }
