@@ -573,7 +573,8 @@ namespace visCrypt
 			}
 
 			// the header holds the plain size in 32 bits: a larger file is refused, not cut
-			if (new FileInfo(sFullname).Length > int.MaxValue)
+			FileInfo xFileInfo = new FileInfo(sFullname);
+			if (xFileInfo.Exists && xFileInfo.Length > int.MaxValue)
 			{
 				dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get("FileCryptor", "FileTooLarge"), sFile));
 				return "";
