@@ -15,8 +15,6 @@ namespace dorlato {
 		private int gnMaxValue = 100;//default Maximum
 		private int gnValue = 0;
 
-		private int gnProgressBarWidth = 0;
-
 		public GfxProgressBar(Color colProgressBar, Color colProgressBack, Color colBorder, int posX, int posY, int width, int height) 
 		{
 			this.colProgressBar = colProgressBar;
@@ -47,10 +45,7 @@ namespace dorlato {
 			Brush brush;
 			Pen pencil;
 
-			// The border and background are redrawn on every paint and the stored fill width is
-			// reset, so the fill is painted again from zero.
-			gnProgressBarWidth = 0;
-
+			// The border and background are redrawn on every paint, and the fill over them.
 			//border
 			pencil = new Pen(colBorder);
 			gfx.DrawRectangle(pencil, rectBounds);
@@ -64,15 +59,12 @@ namespace dorlato {
 			// Maps the value range onto the pixel width. For example, Min 0, Max 200, Value 50 on
 			// a 120-wide bar gives 30.
 			int nNewWidth = (int)Math.Round(((Value - Minimum) * Width)/((double)(Maximum - Minimum)), 0);
-			int nUpdateWidth = nNewWidth - gnProgressBarWidth;
 
 			// At Minimum there is no fill.
-			if (nUpdateWidth > 0) {
+			if (nNewWidth > 0) {
 				brush = new SolidBrush(colProgressBar);
-				gfx.FillRectangle(brush, new Rectangle(Left + 1 + gnProgressBarWidth, Top + 1, nUpdateWidth, Height - 1));
+				gfx.FillRectangle(brush, new Rectangle(Left + 1, Top + 1, nNewWidth, Height - 1));
 				brush.Dispose();
-
-				gnProgressBarWidth += nUpdateWidth;
 			}
 		}
 	}
