@@ -23,8 +23,8 @@ namespace dorlato
 		private GfxButton btnClose;
 
 		// Event-Handling
-		public new static event EventHandler DialogShow = null;
-		public new static event EventHandler DialogClose = null;
+		public static event EventHandler DialogShow = null;
+		public static event EventHandler DialogClose = null;
 
 		public GfxForm(Bitmap bmpCaptionBackground, Bitmap bmpCloseNormal, Bitmap bmpClosePressed, Color colTransparent, ImageAttributes attrImage, bool yShowCloseButton) : base(false)
 		{
@@ -62,7 +62,7 @@ namespace dorlato
 			get {return this.bmpCaptionBackground.Height + 1;}
 		}
 
-		public new static bool ModalWindowVisible
+		public static bool ModalWindowVisible
 		{
 			get
 			{
@@ -70,7 +70,7 @@ namespace dorlato
 			}
 		}
 
-		public static new GfxForm ModalWindow
+		public static GfxForm ModalWindow
 		{
 			get
 			{
@@ -78,7 +78,7 @@ namespace dorlato
 			}
 		}
 
-		public static new void ResizeModalWindows()
+		public static void ResizeModalWindows()
 		{
 			foreach (GfxPanel o in GfxForm.lstModalForm)
 			{

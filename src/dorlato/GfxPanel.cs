@@ -129,7 +129,7 @@ namespace dorlato
 		}
 
 		
-		public bool IsTheCurrrentModalForm
+		public bool IsTheCurrentModalForm
 		{
 			get
 			{
