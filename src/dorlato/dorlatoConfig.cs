@@ -188,11 +188,11 @@ namespace dorlato
 				// below.
 				if(yDefault)
 				{
-					nRetVal = (int)gxConfigRoot.GetValue(sName, (int)1);
+					nRetVal = (int)gxConfigRoot.GetValue(sName, 1);
 				}
 				else
 				{
-					nRetVal = (int)gxConfigRoot.GetValue(sName, (int)0);
+					nRetVal = (int)gxConfigRoot.GetValue(sName, 0);
 				}
 				gxConfigRoot.Close();
 

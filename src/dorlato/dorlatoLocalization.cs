@@ -121,11 +121,11 @@ namespace dorlato
 			// Texts are parsed once per process; later calls with another language return without
 			// reloading.
 			if (gyTextsLoaded) return;
-			Assembly assemblys = Assembly.GetExecutingAssembly();
-			Stream resStream = assemblys.GetManifestResourceStream(sNamespace + ".localization." + sLanguage + ".txt");
+			Assembly asm = Assembly.GetExecutingAssembly();
+			Stream resStream = asm.GetManifestResourceStream(sNamespace + ".localization." + sLanguage + ".txt");
 			// Falls back to the English resource when the requested language has none; if neither
 			// exists nothing is loaded and lookups return empty strings.
-			if (resStream == null) resStream = assemblys.GetManifestResourceStream(sNamespace + ".localization.en.txt");
+			if (resStream == null) resStream = asm.GetManifestResourceStream(sNamespace + ".localization.en.txt");
 
 			if (resStream != null)
 			{
@@ -280,44 +280,44 @@ namespace dorlato
 				((Control)Object).Text = (string)xSection[Object.GetType().Name];
 			FieldInfo[] infos = Object.GetType().GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
 			object obj;
-			string n;
-			string tn;
-			object lo;
+			string sFieldName;
+			string sTypeName;
+			object xValue;
 			foreach (FieldInfo info in infos)
 			{
 				obj = info.GetValue(Object);
-				n = info.Name;
-				if (xSection.ContainsKey(n))
+				sFieldName = info.Name;
+				if (xSection.ContainsKey(sFieldName))
 				{
 					if (obj == null)
 					{
 						// Null string or string[] fields get a placeholder so they can still be
 						// assigned; other null fields are skipped.
-						tn = info.FieldType.Name.ToLower();
-						if (tn == "string")
+						sTypeName = info.FieldType.Name.ToLower();
+						if (sTypeName == "string")
 							obj = "";
-						else if (tn == "string[]")
+						else if (sTypeName == "string[]")
 							obj = new string[] { };
 						else
 							continue;
 					}
-					lo = xSection[n];
+					xValue = xSection[sFieldName];
 					// String fields are replaced; nested tables set properties by name through
 					// reflection; other objects get their caption text.
 					if (obj is string || obj is string[])
-						info.SetValue(Object, xSection[n]);
-					else if (lo is Hashtable)
-						LocalizeSubObject(obj, (Hashtable)lo);
+						info.SetValue(Object, xSection[sFieldName]);
+					else if (xValue is Hashtable)
+						LocalizeSubObject(obj, (Hashtable)xValue);
 					else if (obj is MenuItem)
-						((MenuItem)obj).Text = (string)xSection[n];
+						((MenuItem)obj).Text = (string)xSection[sFieldName];
 					else if (obj is Control)
-						((Control)obj).Text = (string)xSection[n];
+						((Control)obj).Text = (string)xSection[sFieldName];
 					else if (obj is GfxLabel)
-						((GfxLabel)obj).Text = (string)xSection[n];
+						((GfxLabel)obj).Text = (string)xSection[sFieldName];
 					else if (obj is GfxButtonTextCaption)
-						((GfxButtonTextCaption)obj).Caption = (string)xSection[n];
+						((GfxButtonTextCaption)obj).Caption = (string)xSection[sFieldName];
 					else if (obj is ColumnHeader)
-						((ColumnHeader)obj).Text = (string)xSection[n];
+						((ColumnHeader)obj).Text = (string)xSection[sFieldName];
 				}
 			}
 		}

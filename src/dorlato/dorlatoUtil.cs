@@ -533,10 +533,10 @@ namespace dorlato {
 		/// </summary>
 		public static void ForceBringToFront (Form frm) {
             frm.Show();
-			bool f=frm.Capture;
+			bool yCapture=frm.Capture;
             frm.Capture = true;
             IntPtr handle = GetCapture();
-			frm.Capture=f;
+			frm.Capture=yCapture;
             SetForegroundWindow(handle);
             frm.Refresh();
         }
@@ -649,7 +649,6 @@ namespace dorlato {
         }
 
         public static void MsgBoxErr(string msg) {
-			string app=System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
             MessageBox.Show(msg, ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
         }
 
@@ -745,16 +744,16 @@ namespace dorlato {
 			int nEnd=sText.IndexOf(sEndPattern);
 
 			if (nStart >= 0 && nEnd > nStart) {
-				int l=0;
-				int c=0;
+				int nSubStart=0;
+				int nSubLength=0;
 				if (yReturnPatterns) {
-					l=nStart;
-					c=nEnd+sEndPattern.Length-l;
+					nSubStart=nStart;
+					nSubLength=nEnd+sEndPattern.Length-nSubStart;
 				} else {
-					l=nStart+sStartPattern.Length;
-					c=nEnd-l;
+					nSubStart=nStart+sStartPattern.Length;
+					nSubLength=nEnd-nSubStart;
 				}
-				return sText.Substring(l,c);
+				return sText.Substring(nSubStart,nSubLength);
 			}
 			return "";
 		}
@@ -1010,10 +1009,10 @@ namespace dorlato {
 
 			// HACK - Get menu handle of current form (assume target is this form's menu), 
 			// as we have no default mechanism in .NET CF for setting this
-			bool f=frm.Capture;
+			bool yCapture=frm.Capture;
 			frm.Capture=true;				
 			IntPtr hWndForm = GetCapture();
-			frm.Capture=f;
+			frm.Capture=yCapture;
 			// The toolbar is the menu bar found for the form's window handle. The style is read
 			// and ORed with TBSTYLE_TOOLTIPS, so the existing style bits are kept.
 			IntPtr hWndParent=SHFindMenuBar(hWndForm);
@@ -1120,15 +1119,15 @@ namespace dorlato {
 		/// dots. Digit runs are not limited in length or value. An empty host gives false.
 		/// </summary>
 		public static bool IsIPAddress(string host) {
-			bool bFlag=false;
+			bool yDigitRead=false;
 			int nDotCount=0;
 			for (int i=0;i<host.Length;i++) {
 				char ch=host[i];
 				if (ch>='0' && ch <='9') {
-					bFlag=true;// 1 number
-				} else if (ch=='.' && bFlag !=false) {
+					yDigitRead=true;// 1 number
+				} else if (ch=='.' && yDigitRead !=false) {
 					nDotCount++;
-					bFlag=false;
+					yDigitRead=false;
 				} else {
 					// invalid character for ip address
 					return false;
@@ -1181,7 +1180,6 @@ namespace dorlato {
 		public static void LockControl(Control ctl) {
 			IntPtr hWnd=GetHWnd(ctl);
 		    if (hWnd != IntPtr.Zero) {
-				const int WM_SETREDRAW = 11;
 				SendMessage(hWnd,WM_SETREDRAW,0,0);
 			}
 		}
@@ -1202,12 +1200,6 @@ namespace dorlato {
 		public static void UnlockControl(Control ctl) {
 			IntPtr hWnd=GetHWnd(ctl);
 			if (hWnd != IntPtr.Zero) {
-				const int WM_SETREDRAW = 11;
-				const int RDW_ERASE   = 0x0004;
-				const int RDW_FRAME   = 0x0400;
-				const int RDW_INVALIDATE = 0x0001;
-				const int RDW_ALLCHILDREN = 0x0080;
-
 				SendMessage(hWnd,WM_SETREDRAW,1,0);
 				RedrawWindow(hWnd, 0, 0, RDW_INVALIDATE | RDW_ERASE | RDW_FRAME | RDW_ALLCHILDREN);
 			}
