@@ -20,7 +20,6 @@ namespace dorlato
 			int h	= 0;
 			int w	= 0;
 
-			Bitmap preview = new Bitmap(xPicSize.Width, xPicSize.Height);
 			if(iDestWidthOrg == iDestWidthNow)
 			{
 				// The picture already has the frame's proportions, so it fills the whole frame.
@@ -39,10 +38,8 @@ namespace dorlato
 				}
 
 				int x = (xPicSize.Width - w) / 2;
-				// This works out to w, the width centred by x.
-				int wr = xPicSize.Width - (xPicSize.Width - w);
 
-				return (new Rectangle(x, 0, wr, xPicSize.Height));
+				return (new Rectangle(x, 0, w, xPicSize.Height));
 			}
  
 			if(iDestWidthNow > iMax)
@@ -55,9 +52,8 @@ namespace dorlato
 			}
 
 			int y = (xPicSize.Height - h) / 2;
-			int hr = xPicSize.Height - (xPicSize.Height - h);
 			
-			return (new Rectangle(0, y, xPicSize.Width, hr));
+			return (new Rectangle(0, y, xPicSize.Width, h));
 		}
 	}
 }

@@ -72,8 +72,8 @@ namespace dorlato
         public int MaxPwdLen { get { return vkMAX_PWDLEN; } }
         public int MaxAlphaPwdLen { get { return vkMAX_ALPHAPWDLEN; } }
 
-        private TvkPoint[] Offset = new TvkPoint[32];
-        private TvkPoint[] AlphaOffset = new TvkPoint[32];
+        private TvkPoint[] Offset = new TvkPoint[vkMAX_OFFSETLEN];
+        private TvkPoint[] AlphaOffset = new TvkPoint[vkMAX_OFFSETLEN];
 
         private tPWDMode gxPWDMode;
         private int gnCellSize;
@@ -109,11 +109,9 @@ namespace dorlato
             Mode = xNewMode;
             CellSize = xVKInfo.nCellSize;
 
-            int nPwdLen = xVKInfo.abPassword.Length;
-
             if ((Mode == tVKMode.vkmDefine) || (Mode == tVKMode.vkmVerify)) return;
 
-            for (int i = 0; i <= 31; ++i)
+            for (int i = 0; i < vkMAX_OFFSETLEN; ++i)
             {
                 Offset[i].X = xVKInfo.xOffset[i].X;
                 Offset[i].Y = xVKInfo.xOffset[i].Y;
@@ -125,7 +123,7 @@ namespace dorlato
 
         public void GetOffsets(tVisKeyInfo xVKInfo)
         {
-            for (int i = 0; i <= 31; ++i)
+            for (int i = 0; i < vkMAX_OFFSETLEN; ++i)
             {
                 xVKInfo.xOffset[i].X = Offset[i].X;
                 xVKInfo.xOffset[i].Y = Offset[i].Y;
@@ -141,11 +139,11 @@ namespace dorlato
 
         public void Click(int x, int y)
         {
-            char Y, Z;
+            char cX, cY;
             int nCellX, nCellY;
             int nLength;
 
-            nLength = (int)((Password.Length / 2) + 1);
+            nLength = (Password.Length / 2) + 1;
 
             if (nLength <= vkMAX_PWDLEN)
             {
@@ -154,8 +152,8 @@ namespace dorlato
                     nCellX = x / CellSize;
                     nCellY = y / CellSize;
 
-                    Y = CharAt(gsAlphabet, ((nCellX + AlphaOffset[nLength].X) % gsAlphabet.Length));
-                    Z = CharAt(gsAlphabet, ((nCellY + AlphaOffset[nLength].Y) % gsAlphabet.Length));
+                    cX = CharAt(gsAlphabet, ((nCellX + AlphaOffset[nLength].X) % gsAlphabet.Length));
+                    cY = CharAt(gsAlphabet, ((nCellY + AlphaOffset[nLength].Y) % gsAlphabet.Length));
 
                     Offset[nLength].X = (x % CellSize) - (CellSize / 2);
                     Offset[nLength].Y = (y % CellSize) - (CellSize / 2);
@@ -165,11 +163,11 @@ namespace dorlato
                     nCellX = (x - Offset[nLength].X) / CellSize;
                     nCellY = (y - Offset[nLength].Y) / CellSize;
 
-                    Y = CharAt(gsAlphabet, ((nCellX + AlphaOffset[nLength].X) % gsAlphabet.Length));
-                    Z = CharAt(gsAlphabet, ((nCellY + AlphaOffset[nLength].Y) % gsAlphabet.Length));
+                    cX = CharAt(gsAlphabet, ((nCellX + AlphaOffset[nLength].X) % gsAlphabet.Length));
+                    cY = CharAt(gsAlphabet, ((nCellY + AlphaOffset[nLength].Y) % gsAlphabet.Length));
                 }
 
-                gsPassword = gsPassword + Y + Z;
+                gsPassword = gsPassword + cX + cY;
 
                 if (Mode == tVKMode.vkmDefine)
                 {
@@ -194,7 +192,7 @@ namespace dorlato
             int i;
             RNGCryptoServiceProvider rnd = new RNGCryptoServiceProvider();
 
-            for (i = 0; i <= 31; ++i)
+            for (i = 0; i < vkMAX_OFFSETLEN; ++i)
             {
                 Offset[i].X = NextRandom(rnd, gnCellSize - (gnCellSize / 2));
                 Offset[i].Y = NextRandom(rnd, gnCellSize - (gnCellSize / 2));
