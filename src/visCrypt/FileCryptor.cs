@@ -107,7 +107,7 @@ namespace visCrypt
 
 			lblFilename = new Label();
 			lblFilename.ForeColor = System.Drawing.Color.Black;
-			lblFilename.TextAlign = System.Drawing.ContentAlignment.TopCenter; ;
+			lblFilename.TextAlign = System.Drawing.ContentAlignment.TopCenter;
 			lblFilename.Font = new System.Drawing.Font("Tahoma", 8, System.Drawing.FontStyle.Regular);
 			lblFilename.Parent = this;
 
@@ -237,9 +237,8 @@ namespace visCrypt
 			String sWindows = dorlatoUtil.GetSpecialFolderPath(dorlatoUtil.CSIDL.CSIDL_WINDOWS).ToUpper();
 
 			//Remove a "\" at the end of the Windows/System path if it exists.
-			int temp = 0;
-			temp = sWindows.LastIndexOf("\\");
-			if (temp == (sWindows.Length - 1))
+			int nLastSeparator = sWindows.LastIndexOf("\\");
+			if (nLastSeparator == (sWindows.Length - 1))
 			{
 				sWindows = sWindows.Substring(0, (sWindows.Length - 1));
 			}
@@ -273,12 +272,12 @@ namespace visCrypt
 			ulong nTotalNumberOfBytes = 0;
 			ulong nTotalNumberOfFreeBytes = 0;
 
-			int n = 2048;
-			long m = (lFileSize + (n - (lFileSize % n)));
+			int nClusterSize = 2048;
+			long lNeededSize = (lFileSize + (nClusterSize - (lFileSize % nClusterSize)));
 
 			dorlatoUtil.GetDiskFreeSpaceEx(sDir, out nFreeBytesAvailableToCaller, out nTotalNumberOfBytes, out nTotalNumberOfFreeBytes);
 
-			if (m < (long)nFreeBytesAvailableToCaller)
+			if (lNeededSize < (long)nFreeBytesAvailableToCaller)
 			{
 				return true;
 			}
@@ -291,8 +290,8 @@ namespace visCrypt
 
 		private void DeleteInputFile(FileInfo xInputFileInfo, string sFullname, string sFile)
 		{
-			int n = 0;
-			int m = Config.ReencryptTimeOut;
+			int nTry = 0;
+			int nRetryWait = Config.ReencryptTimeOut;
 			bool yErr = true;
 			long nInputFileSize = xInputFileInfo.Length;
 
@@ -306,11 +305,11 @@ namespace visCrypt
 			catch { }
 
 
-			while (n < 6 && yErr != false)
+			while (nTry < 6 && yErr != false)
 			{
 				try
 				{
-					++n;
+					++nTry;
 
 					if (!Config.SafeDeleteOrgFile)
 					{
@@ -344,7 +343,7 @@ namespace visCrypt
 				catch
 				{
 					yErr = true;
-					Thread.Sleep(m);
+					Thread.Sleep(nRetryWait);
 				}
 			}
 
@@ -393,8 +392,8 @@ namespace visCrypt
 				return "";
 			}
 
-			nFilesize = ((int)abHeader[4] + ((int)abHeader[5] << 8) + ((int)abHeader[6] << 16) + ((int)abHeader[7] << 24));
-			nCryptIdentifier = ((int)abHeader[8] + ((int)abHeader[9] << 8) + ((int)abHeader[10] << 16) + ((int)abHeader[11] << 24));
+			nFilesize = (abHeader[4] + (abHeader[5] << 8) + (abHeader[6] << 16) + (abHeader[7] << 24));
+			nCryptIdentifier = (abHeader[8] + (abHeader[9] << 8) + (abHeader[10] << 16) + (abHeader[11] << 24));
 
 			if (nCryptIdentifier != this.nCryptIdentifier)
 			{
@@ -592,23 +591,23 @@ namespace visCrypt
 				return "";
 			}
 
-			int n = 0;
-			int m = 10;
-			while (n < m && n >= 0)
+			int nTry = 0;
+			int nMaxTries = 10;
+			while (nTry < nMaxTries && nTry >= 0)
 			{
 				try
 				{
 					InputFile = new FileStream(sFullname, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-					n = -1;
+					nTry = -1;
 				}
 				catch
 				{
-					n++;
+					nTry++;
 					Thread.Sleep(2000);
 				}
 			}
 
-			if (n >= m)
+			if (nTry >= nMaxTries)
 			{
 				dorlatoUtil.MsgBoxErr(String.Format(dorlatoLocalization.Get("FileCryptor", "NoFileOpenEncryptPossible"), sFile));
 				return "";
@@ -686,7 +685,7 @@ namespace visCrypt
 					nBytesRead = InputFile.Read(abData, 0, iBlockSize);
 
 					nReadAll += nBytesRead;
-					nMod = (int)(nReadAll % iBlockSize);
+					nMod = nReadAll % iBlockSize;
 					if (nMod == 0)
 					{
 						SetProgressValue(nReadAll);
