@@ -43,7 +43,7 @@ namespace visCrypt
 		private dorlato.PictureboxEX picCellsizeMedium;
 		private dorlato.PictureboxEX picCellsizeSmall;
 		private System.Windows.Forms.Panel pnlMark;
-		private Image xHelp;
+		private Image xPreviewImage;
 		private Image xRawImage;
 		/// <summary>
 		/// Frame width of pnlMark around the chosen cell-size picture.
@@ -62,9 +62,9 @@ namespace visCrypt
 			}
 			dorlatoUtil.ResizeFormToHiRes(this);
 			dorlatoLocalization.LocalizeObject(this);
-			picCellsizeBig.Image = (Image) dorlatoUtil.LoadImageRes("clickpoint_big.png");picCellsizeBig.Size = picCellsizeBig.Image.Size;
-			picCellsizeMedium.Image = (Image) dorlatoUtil.LoadImageRes("clickpoint.png");picCellsizeMedium.Size = picCellsizeMedium.Image.Size;
-			picCellsizeSmall.Image = (Image) dorlatoUtil.LoadImageRes("clickpoint_small.png");picCellsizeSmall.Size = picCellsizeSmall.Image.Size;
+			picCellsizeBig.Image = dorlatoUtil.LoadImageRes("clickpoint_big.png");picCellsizeBig.Size = picCellsizeBig.Image.Size;
+			picCellsizeMedium.Image = dorlatoUtil.LoadImageRes("clickpoint.png");picCellsizeMedium.Size = picCellsizeMedium.Image.Size;
+			picCellsizeSmall.Image = dorlatoUtil.LoadImageRes("clickpoint_small.png");picCellsizeSmall.Size = picCellsizeSmall.Image.Size;
 			picCellsizeBig.Click += new EventHandler(picCellsize_Click);
 			picCellsizeMedium.Click += new EventHandler(picCellsize_Click);
 			picCellsizeSmall.Click += new EventHandler(picCellsize_Click);
@@ -416,11 +416,11 @@ namespace visCrypt
 			SolidBrush xBlack = new SolidBrush(Color.Black);
 			SolidBrush xWhite = new SolidBrush(Color.WhiteSmoke);
 			Rectangle xTarget = new Rectangle(0,0,picPreview.Width,picPreview.Height);
-			// xHelp is a new bitmap each time and stays assigned to picPreview.Image; the one it
-			// replaces is let go.
-			if (xHelp != null) xHelp.Dispose();
-			xHelp = new Bitmap(picPreview.Width,picPreview.Height);
-			Graphics xGraph = Graphics.FromImage(xHelp);
+			// xPreviewImage is a new bitmap each time and stays assigned to picPreview.Image; the
+			// one it replaces is let go.
+			if (xPreviewImage != null) xPreviewImage.Dispose();
+			xPreviewImage = new Bitmap(picPreview.Width,picPreview.Height);
+			Graphics xGraph = Graphics.FromImage(xPreviewImage);
 			xGraph.FillRectangle(xBlack,xTarget);
 			// Any failure while reading or drawing the picture is swallowed and leaves the black
 			// preview in place.
@@ -441,7 +441,7 @@ namespace visCrypt
 				xWhite.Dispose();
 				xImageAttributes.Dispose();
 			}
-			picPreview.Image = xHelp;
+			picPreview.Image = xPreviewImage;
 		}
 
 		/// <summary>
@@ -477,7 +477,7 @@ namespace visCrypt
 		/// step 2. Text and PIN go straight to step 3 and the login form.
 		/// </summary>
 		private void miNext_Click(object sender, System.EventArgs e) {
-			bool bFlag = false;
+			bool yPictureKept = false;
 			if (gxSettingMode == tSettingMode.smStep1){
 				if (chkVisKey.Checked){
 					this.frmLogin.myVkPanel.PWDMode = tPWDMode.pmViskey;
@@ -485,7 +485,7 @@ namespace visCrypt
 					if (this.frmLogin.myVkPanel.GetVisDoor() != null){
 						DialogResult xResult = dorlatoUtil.MsgBox(dorlatoLocalization.Get(this, "KeepCurrentPicture"),MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 						if (xResult == DialogResult.Yes){
-							bFlag = true;
+							yPictureKept = true;
 							chkPictureStretch.Checked = true;
 							Picture_ScaleChanged(chkPictureStretch,null);
 							PrepareStep2();
@@ -493,7 +493,7 @@ namespace visCrypt
 					}
 					// With no current picture, or if the user declines to keep it, a new one is
 					// requested.
-					if (!bFlag)SelectNewPicture();
+					if (!yPictureKept)SelectNewPicture();
 					Config.ReadPicturesFailed = false;
 				}
 				else if (chkText.Checked){
@@ -556,15 +556,15 @@ namespace visCrypt
 		/// others does not clear the clicked one.
 		/// </summary>
 		private void LoginType_CheckStateChanged(object sender, System.EventArgs e) {
-			if ((CheckBox) sender == chkVisKey){
+			if (sender == chkVisKey){
 				chkPIN.Checked =  false;
 				chkText.Checked = false;
 			}
-			else if ((CheckBox) sender == chkText){
+			else if (sender == chkText){
 				chkVisKey.Checked =  false;
 				chkPIN.Checked = false;
 			}
-			else if ((CheckBox) sender == chkPIN){
+			else if (sender == chkPIN){
 				chkVisKey.Checked =  false;
 				chkText.Checked = false;
 			}
@@ -581,7 +581,7 @@ namespace visCrypt
 			// Recomputes xSource (the image section to show), stores it with the full client
 			// rectangle as target in xVkInfo, then rebuilds the preview. GetVisDoor() must return
 			// an image here; the callers run this only after a picture was kept or loaded.
-			int yTop = 0,yLeft = 0, iTargetWidth = 0,iTargetHeight = 0;
+			int iTop = 0,iLeft = 0, iTargetWidth = 0,iTargetHeight = 0;
 			Size xImageSize = this.frmLogin.myVkPanel.GetVisDoor().Size;
 			xSource = new Rectangle(0,0,xImageSize.Width,xImageSize.Height);
 			// An image exactly the client size needs neither centering nor stretching, so both
@@ -590,7 +590,7 @@ namespace visCrypt
 				chkPictureStretch.Enabled = false;chkPictureCenter.Enabled = false;
 				chkPictureStretch.Checked = false;chkPictureCenter.Checked = false;
 			}
-			else if ((CheckBox) sender == chkPictureCenter){
+			else if (sender == chkPictureCenter){
 				chkPictureStretch.Checked = !chkPictureCenter.Checked;
 			}
 			else {
@@ -599,38 +599,38 @@ namespace visCrypt
 			if (chkPictureCenter.Checked) {
 				// Abschnitt für das Ziel berechnen
 				if ((xImageSize.Width > this.ClientRectangle.Width) && (xImageSize.Height > this.ClientRectangle.Height)){
-					yTop = xImageSize.Height/2 - this.ClientRectangle.Height/2;
-					yLeft = xImageSize.Width/2 - this.ClientRectangle.Width/2;
+					iTop = xImageSize.Height/2 - this.ClientRectangle.Height/2;
+					iLeft = xImageSize.Width/2 - this.ClientRectangle.Width/2;
 					iTargetWidth = this.ClientRectangle.Width;
 					iTargetHeight = this.ClientRectangle.Height;
 				}
 				else if ((xImageSize.Width > this.ClientRectangle.Width) && (xImageSize.Height <= this.ClientRectangle.Height)){
 					iTargetHeight = xImageSize.Height;
 					iTargetWidth = this.ClientRectangle.Width*xImageSize.Height/this.ClientRectangle.Height;
-					yLeft = xImageSize.Width/2 - iTargetWidth/2;
-					yTop = 0;
+					iLeft = xImageSize.Width/2 - iTargetWidth/2;
+					iTop = 0;
 				}
 				else if ((xImageSize.Width <= this.ClientRectangle.Width) && (xImageSize.Height > this.ClientRectangle.Height)){
 					iTargetHeight = this.ClientRectangle.Height*xImageSize.Width/this.ClientRectangle.Width;
 					iTargetWidth = xImageSize.Width;
-					yLeft = 0;
-					yTop = xImageSize.Height/2 - iTargetHeight/2;
+					iLeft = 0;
+					iTop = xImageSize.Height/2 - iTargetHeight/2;
 				}
 				else if (this.ClientRectangle.Width - xImageSize.Width > this.ClientRectangle.Height - xImageSize.Height){
 					iTargetWidth = xImageSize.Width;
-					yLeft = 0;
+					iLeft = 0;
 					iTargetHeight = this.ClientRectangle.Height*xImageSize.Width/this.ClientRectangle.Width;
 					if (iTargetHeight > xImageSize.Height) iTargetHeight = xImageSize.Height;
-					yTop = xImageSize.Height/2 - iTargetHeight/2;
+					iTop = xImageSize.Height/2 - iTargetHeight/2;
 				}
 				else {
 					iTargetHeight = xImageSize.Height;
-					yTop = 0;
+					iTop = 0;
 					iTargetWidth = this.ClientRectangle.Width*xImageSize.Height/this.ClientRectangle.Height;
 					if (iTargetWidth > xImageSize.Width) iTargetWidth = xImageSize.Width;
-					yLeft = xImageSize.Width/2 - iTargetWidth/2;
+					iLeft = xImageSize.Width/2 - iTargetWidth/2;
 				}
-				xSource = new Rectangle(yLeft,yTop,iTargetWidth,iTargetHeight);
+				xSource = new Rectangle(iLeft,iTop,iTargetWidth,iTargetHeight);
 			}
 			// The login target is always the whole client area at origin 0,0; only the image
 			// section varies with center or stretch.
@@ -646,13 +646,13 @@ namespace visCrypt
 			{
 				if (this.ClientRectangle.Width > this.ClientRectangle.Height){
 					iTargetHeight = picPreview.Height*this.ClientRectangle.Height/this.ClientRectangle.Width;
-					yTop = picPreview.Height/2 - iTargetHeight/2;
-					xPreview = new Rectangle(0,yTop,picPreview.Width,iTargetHeight);
+					iTop = picPreview.Height/2 - iTargetHeight/2;
+					xPreview = new Rectangle(0,iTop,picPreview.Width,iTargetHeight);
 				}
 				else {
 					iTargetWidth = picPreview.Width*this.ClientRectangle.Width/this.ClientRectangle.Height;
-					yLeft = picPreview.Width/2 - iTargetWidth/2;
-					xPreview = new Rectangle(yLeft,0,iTargetWidth,picPreview.Height);
+					iLeft = picPreview.Width/2 - iTargetWidth/2;
+					xPreview = new Rectangle(iLeft,0,iTargetWidth,picPreview.Height);
 				}
 				DrawPreview();
 			}
