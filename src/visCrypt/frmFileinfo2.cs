@@ -349,8 +349,7 @@ namespace visCrypt{
 
             lblPathValue.Text=frmMain.GetDirHeader(this,gsDirectory,lblPathValue.Width,lblPath.Font);
 
-            string s=frmMain.MakeFileSizeString(f.Length);
-            lblSizeValue.Text=s+" ("+f.Length.ToString()+" Byte)";
+            lblSizeValue.Text=frmMain.MakeFileSizeString(f.Length)+" ("+f.Length.ToString()+" Byte)";
 
             lblCreateValue.Text=f.CreationTime.ToShortDateString()+" "+f.CreationTime.ToLongTimeString();
             lblChangeValue.Text=f.LastWriteTime.ToShortDateString()+" "+f.LastWriteTime.ToLongTimeString();

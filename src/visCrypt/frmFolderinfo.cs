@@ -280,13 +280,11 @@ namespace visCrypt
         private void Init(String sFolder)
         {
             DirectoryInfo di = new System.IO.DirectoryInfo(sFolder);
-            string sFilename = "";
 
             // Parent directory including its trailing backslash, e.g. "\A\B" gives "\A\".
             gsDirectory = di.FullName.Substring(0, di.FullName.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
             lblFilenameValue.Text = "\\" + di.Name;
-            sFilename = frmMain.GetDirHeader(this, gsDirectory, lblPathValue.Width, lblPath.Font);
-            lblPathValue.Text = sFilename;
+            lblPathValue.Text = frmMain.GetDirHeader(this, gsDirectory, lblPathValue.Width, lblPath.Font);
             // Placeholders shown until the worker reports.
             lblSizeValue.Text = "0B (" + 0 + " Byte)";
             lblContentValue.Text = "0 " + gsFiles + ", 0 " + gsFolders;

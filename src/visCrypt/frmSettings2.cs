@@ -503,7 +503,7 @@ namespace visCrypt
       this.cboLanguage.Items.Add("Deutsch");
       // The raw value "xx" marks "use the system setting" and maps to the first entry. For any
       // language other than "en" or "de" no case matches and the combo keeps no selection.
-      if (Config.LanguageRaw == "xx")
+      if (Config.LanguageRaw == Config.LANGUAGE_SYSTEM)
       {
         this.cboLanguage.SelectedIndex = 0;
       }
@@ -699,13 +699,12 @@ namespace visCrypt
       {
         // Einstellungen speichern
 
-        string sOldLanguage = Config.Language;
         // Index 0 stores "xx", the same marker Init reads back as "system setting". With no
         // selection (index -1) the language is left unchanged.
         switch (this.cboLanguage.SelectedIndex)
         {
           case 0:
-            Config.Language = "xx";
+            Config.Language = Config.LANGUAGE_SYSTEM;
             break;
           case 1:
             Config.Language = "en";
