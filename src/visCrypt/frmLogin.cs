@@ -142,7 +142,6 @@ namespace visCrypt
 		/// </summary>
 		private void vkLogin(Object sender)
 		{
-			int wait_count = 0;
 			long fileSize = 0;
 
 			if(CryptFile != "") 
@@ -178,35 +177,12 @@ namespace visCrypt
 					int status = dorlatoUtil.ExecuteDoc(returnValue, "");
 					if(Config.InstantReencrypt && status == (int)dorlatoUtil.FileStatus.Opened) 
 					{
-						// wait 300ms until file has time to lock
-						System.Threading.Thread.Sleep(300);
-
-						// Waits at most about 11 seconds for the opening application to lock the
-						// file. If it never locks, the release loop below falls through at once.
-						while(!frmMain.IsFileLocked(returnValue))
-						{
-							// file not locked yet. wait!
-							System.Threading.Thread.Sleep(1000);
-							wait_count++;
-							if(wait_count > 10)
-								break;
-						}
+						// waits until the opening application has locked the file and let it go again
+						frmMain.WaitUntilReleased(returnValue, fileSize);
 
 						// Encrypt is already known to be false here.
 						if(!Encrypt)
 						{ 
-							// wait 300ms until file has time to be released
-							System.Threading.Thread.Sleep(300);
-
-							// file now locked. wait until released
-							while(frmMain.IsFileLocked(returnValue))
-							{
-								System.Threading.Thread.Sleep(1000);	
-							}
-
-							// wait additional timeout_value seconds (normal value)
-
-							System.Threading.Thread.Sleep(Config.ReencryptTimeOut + (int)(fileSize/Config.ReencryptTimer));
 							this.BringToFront(); // reActivate Form to prevent other Apps top from interupting
 							this.Invalidate();
 							Application.DoEvents();

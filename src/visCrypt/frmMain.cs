@@ -494,6 +494,25 @@ namespace visCrypt
 			}
 		}
 
+		/// <summary>
+		/// Waits, for at most about 11 seconds, until the program that opened the file locks it,
+		/// then until it lets it go, and then the re-encrypt time-out for nFileSize bytes.
+		/// </summary>
+		public static void WaitUntilReleased(string sFile, long nFileSize)
+		{
+			System.Threading.Thread.Sleep(300);
+			for (int i = 0; i <= 10 && !IsFileLocked(sFile); i++)
+			{
+				System.Threading.Thread.Sleep(1000);
+			}
+			System.Threading.Thread.Sleep(300);
+			while (IsFileLocked(sFile))
+			{
+				System.Threading.Thread.Sleep(1000);
+			}
+			System.Threading.Thread.Sleep(Config.ReencryptTimeOut + (int)(nFileSize / Config.ReencryptTimer));
+		}
+
 		public void PrepareExit()
 		{
 			if (gsCurrentDir == null) return;
@@ -870,24 +889,13 @@ namespace visCrypt
 
 		/// <summary>
 		/// Opens the decrypted file; with InstantReencrypt it waits until the program that opened
-		/// it lets it go, then encrypts it again (the rule of frmLogin.vkLogin).
+		/// it lets it go, then encrypts it again, as frmLogin.vkLogin does.
 		/// </summary>
 		private void OpenAndReencrypt(string sFile, string sPath)
 		{
 			if (dorlatoUtil.ExecuteDoc(sFile, "") != (int)dorlatoUtil.FileStatus.Opened || !Config.InstantReencrypt) return;
 
-			long nFileSize = new FileInfo(sFile).Length;
-			System.Threading.Thread.Sleep(300);
-			for (int i = 0; i <= 10 && !IsFileLocked(sFile); i++)
-			{
-				System.Threading.Thread.Sleep(1000);
-			}
-			System.Threading.Thread.Sleep(300);
-			while (IsFileLocked(sFile))
-			{
-				System.Threading.Thread.Sleep(1000);
-			}
-			System.Threading.Thread.Sleep(Config.ReencryptTimeOut + (int)(nFileSize / Config.ReencryptTimer));
+			WaitUntilReleased(sFile, new FileInfo(sFile).Length);
 
 			xCrypt = new FileCryptor(frmLogin.GetCryptPassword(), this, Config.ConfFile, frmLogin.GetCryptIdentifier());
 			if (xCrypt.encrypt(sPath, dorlatoUtil.ExtractFilename(sFile)) != "")
