@@ -323,10 +323,7 @@ namespace visCrypt
             if (fi != null)
             {
                 // The base directory already ends in a separator (see Init), so none is added.
-                if (fi.sBaseDir.EndsWith("\\") || fi.sBaseDir.EndsWith("/"))
-                    GetFolderInfo(fi.sBaseDir + fi.sFolderName, fi);
-                else
-                    GetFolderInfo(fi.sBaseDir + "\\" + fi.sFolderName, fi);
+                GetFolderInfo(fi.sBaseDir + fi.sFolderName, fi);
             }
             // Enqueued even when null, so the UpdateInfo call below is still matched by one queue
             // entry.
